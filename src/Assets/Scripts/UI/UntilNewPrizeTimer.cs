@@ -1,0 +1,54 @@
+using System;
+
+using UnityEngine;
+
+using TMPro;
+
+using Assets.Scripts.Tools;
+
+namespace Assets.Scripts.UI
+{
+    public class UntilNewPrizeTimer : MonoBehaviour
+    {
+        [SerializeField]
+        private TMP_Text timeToPrizeLeft;
+
+        private DateTime dontOpenUntil;
+
+        private float timeElapsed;
+
+        public void SetTimer(DateTime timeLeft)
+        {
+            dontOpenUntil = timeLeft;
+        }
+
+        private void Update()
+        {
+            // The label is refreshed about once per second. The reset to zero drops any leftover
+            // fraction.
+            timeElapsed += Time.deltaTime;
+            if (timeElapsed < 1f)
+            {
+                return;
+            }
+
+            timeElapsed = 0f;
+            // DateTime.Now is local time, so the target set by SetTimer must be local too.
+            TimeSpan t = dontOpenUntil - DateTime.Now;
+            if (t.Ticks < 0)
+            {
+                timeToPrizeLeft.text = "00:00:00";
+            }
+            else
+            {
+                // Hours leaves out whole days, so 1 day 2 hours shows as "02:00:00".
+                timeToPrizeLeft.text = string.Format("{0:00}:{1:00}:{2:00}", t.Hours, t.Minutes, t.Seconds);
+            }
+
+            if (t < TimeSpan.Zero)
+            {
+                Singleton<GuiController>.Instance.ChangeState(GuiState.DailyPrize);
+            }
+        }
+    }
+}

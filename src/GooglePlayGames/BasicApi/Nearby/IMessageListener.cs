@@ -1,0 +1,15 @@
+namespace GooglePlayGames.BasicApi.Nearby
+{
+    /// <summary>An interface for sending messages through nearby connections.</summary>
+    public interface IMessageListener
+    {
+        /// <summary>
+        /// isReliableMessage tells which delivery mode carried the data.
+        /// </summary>
+        void OnMessageReceived(string remoteEndpointId, byte[] data,
+                               bool isReliableMessage);
+
+        void OnRemoteEndpointDisconnected(string remoteEndpointId);
+
+    }
+}
