@@ -314,7 +314,7 @@ namespace Assets.Scripts.Core
 
 		private bool NothingToTrigger(CellType cellType)
 		{
-			if (cellType == CellType.None 
+			if (cellType == CellType.Clear 
 				|| cellType == CellType.RollingObstacle
 				|| cellType == CellType.TopStuff)
 				return true;

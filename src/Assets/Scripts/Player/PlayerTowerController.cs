@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Level;
 using Assets.Scripts.Core;
-using Assets.Scripts.Level.LevelObstacles;
-using Assets.Scripts.Level.LevelObstacles.Obstacles;
 using Assets.Scripts.Obstacles;
 using Assets.Scripts.Sound;
 using Assets.Scripts.Themes;
@@ -535,7 +533,7 @@ namespace Assets.Scripts.Player
             rigidBody = rigidBody
          };
          var meshHelper = skinCube.GetComponent<CubeMeshHelper>();
-         meshHelper.FaceToPlayer();
+         meshHelper.FaceToPlayer(false);
          meshHelper.SetAnimation(CubeMeshHelper.AnimatorState.Walk);
          slot.SetMesh(meshHelper);
          rigidBody.position = baseBody.position + vectorUp;
@@ -612,7 +610,7 @@ namespace Assets.Scripts.Player
          }
          else
          {
-            meshHelper.SetMaterial(defaultPlayerMaterial);
+            meshHelper.SetMaterial(defaultPlayerMaterial, false);
          }
          // Ghosts are kept at the bottom, below all normal cubes.
          SortGhostsToBottom();

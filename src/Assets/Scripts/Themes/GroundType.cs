@@ -12,6 +12,8 @@ namespace Assets.Scripts.Themes
         Cube3,
         Cube6,
         Cube5,
-        Cube8
+        Cube8,
+        Cube1,
+        Cube4
     }
 }

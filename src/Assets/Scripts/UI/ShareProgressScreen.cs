@@ -10,7 +10,7 @@ namespace Assets.Scripts.UI
     /// <summary>
     /// One entry per collectible skin; the order matches progressImages.
     /// </summary>
-    [@Serializable]
+    [Serializable]
     public class ProgressIconsData
     {
         public string name;

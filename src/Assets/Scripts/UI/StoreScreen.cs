@@ -10,9 +10,9 @@ namespace Assets.Scripts.UI
 {
     public class StoreScreen : Singleton<StoreScreen>
     {
-        private const string PRODUCT_SMALL_COINS = "com.norsano.cubestack.heap.coins";
-        private const string PRODUCT_MEDIUM_COINS = "com.norsano.cubestack.bag.coins";
-        private const string PRODUCT_BIG_COINS = "com.norsano.cubestack.chest.coins";
+        public const string PRODUCT_SMALL_COINS = "com.norsano.cubestack.heap.coins";
+        public const string PRODUCT_MEDIUM_COINS = "com.norsano.cubestack.bag.coins";
+        public const string PRODUCT_BIG_COINS = "com.norsano.cubestack.chest.coins";
 
         [SerializeField] TMP_Text smallPackCoinsGainValue;
         [SerializeField] TMP_Text smallPackCostValue;

@@ -1,0 +1,23 @@
+// Stand-in for UnityEngine's Rect: a 2D rectangle by position and size.
+using System;
+
+namespace UnityEngine
+{
+    /// <summary>A rectangle given by its minimum corner and size.</summary>
+    [Serializable]
+    public struct Rect
+    {
+        public float x;
+        public float y;
+        public float width;
+        public float height;
+
+        public Rect(float x, float y, float width, float height)
+        {
+            this.x = x;
+            this.y = y;
+            this.width = width;
+            this.height = height;
+        }
+    }
+}
