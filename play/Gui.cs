@@ -185,7 +185,7 @@ internal sealed partial class GameScene
         Fields.Set(timer, "timeToPrizeLeft", Make.Label(timerObject.transform, "GiftTimerValue"));
         Fields.Set(dailyPrize, "untilNewPrizeTimer", timer);
 
-        Fields.Set(levelMover, "gameName", Make.Label(s, "GameName", "Cube Stack").gameObject);
+        Fields.Set(levelMover, "gameName", Make.Label(s, "GameName", "Title").gameObject);
         GameObject lastRun = Make.Ui("LastRun", s, false);
         Fields.Set(levelMover, "lastRunScore", Make.Label(lastRun.transform, "LastRunValue"));
     }

@@ -36,11 +36,22 @@ namespace Assets.Scripts.Tools
 
             for (var i = 0; i < size; i++)
             {
-                var obj = Object.Instantiate(prefab);
-                obj.SetActive(false);
+                var obj = InstantiateInactive(prefab);
                 instancePrefabs[obj] = prefab;
                 list.Add(obj);
             }
+        }
+
+        /// <summary>
+        /// Instantiates an inactive copy, so the copy wakes only once it is placed and activated.
+        /// </summary>
+        private static GameObject InstantiateInactive(GameObject prefab)
+        {
+            var wasActive = prefab.activeSelf;
+            prefab.SetActive(false);
+            var obj = Object.Instantiate(prefab);
+            prefab.SetActive(wasActive);
+            return obj;
         }
 
         public static GameObject Spawn(this GameObject prefab)
@@ -86,7 +97,7 @@ namespace Assets.Scripts.Tools
 
             if (obj == null)
             {
-                obj = Object.Instantiate(prefab);
+                obj = InstantiateInactive(prefab);
                 instancePrefabs[obj] = prefab;
             }
 
