@@ -172,7 +172,7 @@ public static class Commands
     }
 
     /// <summary>
-    /// Prints the GUI state, the buttons that can be pressed, the active labels and, during a run,
+    /// Prints the GUI state, the buttons and drag areas that can be pressed, the active labels and, during a run,
     /// distance, tower, lane and the rows of the track ahead.
     /// </summary>
     public static string Show()
@@ -200,6 +200,19 @@ public static class Commands
         s.Append("buttons: ");
         s.Append(blocked != null ? "none can be pressed: " + blocked : (buttons.Count == 0 ? "none" : string.Join(", ", buttons)));
         s.Append('\n');
+
+        List<string> dragAreas = new List<string>();
+        foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+        {
+            if (go.GetComponents<IDragHandler>().Length > 0 && WhyNotPressable(go) == null && !dragAreas.Contains(go.name))
+            {
+                dragAreas.Add(go.name);
+            }
+        }
+        if (blocked == null && dragAreas.Count > 0)
+        {
+            s.Append("drag areas: ").Append(string.Join(", ", dragAreas)).Append('\n');
+        }
 
         s.Append("labels:\n");
         foreach (TMP_Text label in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
@@ -253,7 +266,7 @@ public static class Commands
         }
 
         int lane = Get<int>(linker, "playerX");
-        s.Append("run: distance ").Append(mover.GetPassedDistance().ToString("0", CultureInfo.InvariantCulture));
+        s.Append("run: distance ").Append(Mathf.RoundToInt(mover.GetPassedDistance()));
         s.Append(", tower ").Append(PlayerTowerController.GetCubesCount());
         s.Append(", lane ").Append(lane);
         s.Append(", level ").Append(mover.worldLevelHeight);
