@@ -10,6 +10,7 @@ using Assets.Scripts.Core;
 using Assets.Scripts.Level;
 using Assets.Scripts.Obstacles;
 using Assets.Scripts.Player;
+using Assets.Scripts.Themes;
 using Assets.Scripts.Tutorial;
 using Assets.Scripts.UI;
 using TMPro;
@@ -215,6 +216,7 @@ public static class Commands
         if (gui != null)
         {
             AppendTutorial(s);
+            AppendSkins(s);
             GuiState state = gui.GetCurrentState();
             if (GameController.move || state == GuiState.Gameplay || state == GuiState.Pause || state == GuiState.Gameover)
             {
@@ -240,6 +242,25 @@ public static class Commands
         {
             s.Append("tutorial: not running, played ").Append(played).Append('\n');
         }
+    }
+
+    /// <summary>The profile's coins, owned and selected skins, and the skin the carousel shows.</summary>
+    private static void AppendSkins(StringBuilder s)
+    {
+        PlayerData data = (PlayerData)typeof(GameDataManager).GetField("playerData", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        if (data == null)
+        {
+            return;
+        }
+        s.Append("skins: selected ").Append(data.selectedSkin).Append(", owned ").Append(string.Join(" ", data.unlockedSkins));
+        SkinScroller scroller = UnityEngine.Object.FindObjectOfType<SkinScroller>();
+        SkinElement shown = scroller == null ? null : Get<SkinElement>(scroller, "currentSkinElement");
+        if (shown != null)
+        {
+            s.Append(", shown ").Append(shown.skinType).Append(shown.locked ? " (locked)" : string.Empty);
+        }
+        s.Append(", coins ").Append(data.coinsCollected);
+        s.Append(", theme ").Append(Get<StageType>(UnityEngine.Object.FindObjectOfType<ThemesPool>(), "currentTheme")).Append('\n');
     }
 
     /// <summary>Distance, tower height, lane, speed, and the rows ahead from the player map linker's chunk.</summary>

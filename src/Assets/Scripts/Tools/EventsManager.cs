@@ -177,6 +177,11 @@ namespace Assets.Scripts.Tools
             if (OnSkinApplied != null) OnSkinApplied(skinType);
         }
 
+        public static void SkinSelected(SkinType skinType)
+        {
+            if (OnSkinSelected != null) OnSkinSelected(skinType);
+        }
+
         public static void ButtonClicked(Vector2 position, CommonButton.ButtonType buttonType)
         {
             if (OnButtonClicked != null) OnButtonClicked(position, buttonType);

@@ -202,6 +202,7 @@ namespace Assets.Scripts.UI
             // selected skin.
             if (currentSkinElement.locked) {
                 buySkinCostLabel.text = currentSkinShopData.cost.ToString ();
+                EventsManager.SkinSelected (newSkin.skinType);
                 ShowPlayButton (false);
                 return;
             }
