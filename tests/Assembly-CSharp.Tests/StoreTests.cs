@@ -1,0 +1,264 @@
+using System;
+using System.IO;
+using System.Linq;
+using Assets.Scripts.Core;
+using Assets.Scripts.Themes;
+using Assets.Scripts.UI;
+using TabTale.Plugins.PSDK;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Assets.Scripts.Tests
+{
+    /// <summary>Skins, the coin store, the daily prize and sharing the collection, pressed as a user would.</summary>
+    public class StoreTests
+    {
+        /// <summary>A played save with these coins, owned skins and last prize date.</summary>
+        private static void LaunchWith(int coins, string owned = "0", string prizeDate = null, int firstPrize = 1)
+        {
+            Game.Launch(() =>
+            {
+                PlayerPrefs.SetInt("TutorialPlayedKey", 1);
+                PlayerPrefs.SetInt("FirstPrizeReceived", firstPrize);
+                PlayerPrefs.SetString("PlayerData", "{\"selectedSkin\":0,\"unlockedSkins\":[" + owned + "],\"coinsCollected\":" + coins +
+                    ",\"distanceRecord\":0,\"LastPrizeOpenedDate\":\"" + (prizeDate ?? DateTime.Now.ToString("G")) + "\"}");
+            });
+        }
+
+        private static PlayerData Data
+        {
+            get { return (PlayerData)typeof(GameDataManager).GetField("playerData", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null); }
+        }
+
+        private static string Label(string name)
+        {
+            return UnityEngine.Object.FindObjectsOfType<TMP_Text>().Where(t => t.gameObject.name == name).Select(t => t.text).FirstOrDefault();
+        }
+
+        private static string Saved
+        {
+            get { return PlayerPrefs.GetString("PlayerData"); }
+        }
+
+        [Fact]
+        public void SkinsScrollByButtonAndSwipeApplyOwnedAndShowCostOfLocked()
+        {
+            LaunchWith(0, "0,4");
+            Game.Run("click NextSkin");
+            Game.Run("wait 1");
+            Assert.Equal(SkinType.Cat, Data.selectedSkin);
+            Assert.True(UnityEngine.Object.FindObjectOfType<ThemesPool>().IsCurrentTheme(StageType.Canyon));
+
+            Game.Run("click NextSkin");
+            Game.Run("wait 1");
+            Assert.Equal("200", Label("BuySkinCost"));
+            Assert.Contains("buttons: BuySkin, NextSkin, PreviousSkin, Store", Game.Run("show"));
+
+            Game.Run("drag SkinSwipe 300");
+            Game.Run("click PreviousSkin");
+            Game.Run("wait 1");
+            Assert.Equal(SkinType.King, Data.selectedSkin);
+
+            Game.Run("drag SkinSwipe -300");
+            Game.Run("wait 1");
+            EngineHost.Quit();
+            Assert.Contains("\"selectedSkin\": 4", Saved);
+        }
+
+        [Fact]
+        public void BuyingASkinWithEnoughCoinsUnlocksAppliesAndSavesIt()
+        {
+            LaunchWith(150);
+            Game.Run("click NextSkin");
+            Game.Run("click BuySkin");
+            Game.Run("wait 3");
+
+            Assert.Equal(new[] { SkinType.King, SkinType.Cat }, Data.unlockedSkins);
+            Assert.Equal(SkinType.Cat, Data.selectedSkin);
+            Assert.Equal("50", Label("CoinsValue"));
+            Assert.Contains("\"coinsCollected\": 50", Saved);
+            Assert.Contains("buttons: Play, NextSkin, PreviousSkin, Store", Game.Run("show"));
+        }
+
+        [Fact]
+        public void BuyingASkinWithTooFewCoinsChangesNothingAndOpensTheStore()
+        {
+            LaunchWith(99);
+            Game.Run("click NextSkin");
+            Game.Run("click BuySkin");
+            Game.Run("wait 2");
+
+            Assert.Equal(GuiState.Store, Game.State);
+            Assert.Equal(99, Data.coinsCollected);
+            Assert.Equal(new[] { SkinType.King }, Data.unlockedSkins);
+            Assert.Equal(SkinType.King, Data.selectedSkin);
+        }
+
+        [Fact]
+        public void ALockedSkinPreviewsItsThemeWithoutBeingApplied()
+        {
+            LaunchWith(0);
+            var themes = UnityEngine.Object.FindObjectOfType<ThemesPool>();
+            Assert.True(themes.IsCurrentTheme(StageType.Sands));
+
+            Game.Run("click NextSkin");
+            Game.Run("wait 1");
+
+            Assert.True(themes.IsCurrentTheme(StageType.Canyon));
+            Assert.Equal(SkinType.King, Data.selectedSkin);
+        }
+
+        [Fact]
+        public void StoreOpensFromTheCoinCounterWithGainsAndPricesAndAPaidPackAddsItsCoins()
+        {
+            LaunchWith(0);
+            Game.Run("click CoinsCounter");
+            Game.Run("wait 1");
+            Assert.Equal(GuiState.Store, Game.State);
+            Assert.Equal(new[] { "500", "$0.99", "1500", "5000", "25" },
+                new[] { Label("SmallPackGain"), Label("SmallPackCost"), Label("MediumPackGain"), Label("BigPackGain"), Label("CoinsForVideoGain") });
+
+            UnityPurchasing.TestPayNext = true;
+            Game.Run("click MediumPack");
+            Game.Run("wait 1");
+
+            Assert.Equal(1500, Data.coinsCollected);
+            Assert.Equal("1500", Label("CoinsValue"));
+        }
+
+        [Fact]
+        public void UnpaidPackAddsNothingAndOnlyAWatchedVideoAddsAndSavesItsCoins()
+        {
+            LaunchWith(10);
+            Game.Run("click Store");
+            Game.Run("wait 1");
+
+            Game.Run("click SmallPack");
+            Game.Run("wait 1");
+            Assert.Equal(10, Data.coinsCollected);
+
+            PsdkWrapper.NextRewardWatched = false;
+            Game.Run("click CoinsForVideo");
+            Game.Run("wait 1");
+            Assert.Equal(10, Data.coinsCollected);
+
+            Game.Run("click CoinsForVideo");
+            Game.Run("wait 1");
+            Assert.Equal(35, Data.coinsCollected);
+            Assert.Contains("\"coinsCollected\": 35", Saved);
+        }
+
+        [Fact]
+        public void ADuePrizeComesFirstPaysAndSetsTheNextTimeAndYesSchedulesTheReminder()
+        {
+            LaunchWith(0, prizeDate: DateTime.Now.AddHours(-25).ToString("G"));
+            Assert.Equal(GuiState.DailyPrize, Game.State);
+
+            Game.Run("click OpenPrize");
+            Game.Run("wait 5");
+
+            Assert.Equal(GuiState.AskAboutNotification, Game.State);
+            Assert.Equal(48, Data.coinsCollected);
+            Assert.True((DateTime.Now - DateTime.Parse(Data.LastPrizeOpenedDate)).TotalMinutes < 1);
+            Assert.InRange((GiftNotification.nextGiftTime - DateTime.Now).TotalHours, 23.9, 24);
+
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            Game.Run("click Yes");
+            Console.SetOut(console);
+            Game.Run("wait 2");
+
+            Assert.Contains("scheduled in 863", output.ToString());
+            Assert.Contains("every 86400 s", output.ToString());
+            Assert.Equal(1, PlayerPrefs.GetInt(DailyPrize.NotifyAboutDailyPrize));
+            Assert.Equal(GuiState.StartMenu, Game.State);
+            Assert.StartsWith("23:59:", Label("GiftTimerValue"));
+        }
+
+        [Fact]
+        public void AnEarlyPrizeIsNotOfferedUntilTheTimerReachesZero()
+        {
+            LaunchWith(0, prizeDate: DateTime.Now.AddHours(-23).ToString("G"));
+            Assert.Equal(GuiState.StartMenu, Game.State);
+            Assert.StartsWith("00:59:", Label("GiftTimerValue"));
+
+            UnityEngine.Object.FindObjectOfType<UntilNewPrizeTimer>().SetTimer(DateTime.Now.AddSeconds(-1));
+            Game.Run("wait 2");
+
+            Assert.Equal(GuiState.DailyPrize, Game.State);
+        }
+
+        [Fact]
+        public void ARunBeforeTheFirstPrizeEndsOnThePrizeScreenAndNoDoesNotAskForReminders()
+        {
+            LaunchWith(0, firstPrize: 0);
+            Assert.Equal(GuiState.StartMenu, Game.State);
+            Game.Run("click Play");
+            Game.Run("wait 40");
+            Game.Run("click Home");
+            Game.Run("wait 2");
+            Assert.Equal(GuiState.DailyPrize, Game.State);
+
+            Game.Run("click OpenPrize");
+            Game.Run("wait 5");
+            Assert.Equal(96, Data.coinsCollected);
+            Assert.Equal(1, PlayerPrefs.GetInt(DailyPrize.FirstPrizeReceived));
+
+            Game.Run("click No");
+            Game.Run("wait 2");
+            Assert.Equal(GuiState.StartMenu, Game.State);
+            Assert.False(PlayerPrefs.HasKey(DailyPrize.NotifyAboutDailyPrize));
+        }
+
+        [Fact]
+        public void TheCollectionShowsOwnedSkinsAndSharingWritesThePictureAndPaysTheBonus()
+        {
+            LaunchWith(0, "0,4");
+            string picture = Path.Combine(Application.persistentDataPath, "Collection.png");
+            File.Delete(picture);
+            Game.Run("click ShareProgress");
+            Game.Run("wait 1");
+            Assert.Equal("My collection 2/4", Label("CollectionText"));
+            Assert.Equal(new[] { "", "", "?", "?" }, Enumerable.Range(0, 4).Select(i => Label("ProgressIcon" + i + "Lock")));
+
+            Game.Run("click ShareCollection");
+            Game.Run("wait 1");
+
+            Assert.Equal(20, Data.coinsCollected);
+            Assert.Equal("20", Label("CoinsValue"));
+            for (int i = 0; i < 40 && !File.Exists(picture); i++)
+            {
+                System.Threading.Thread.Sleep(50);
+            }
+            Assert.True(File.Exists(picture));
+        }
+
+        [Fact]
+        public void TheShareBonusIsPaidOncePerItsInterval()
+        {
+            LaunchWith(0);
+            Game.Run("click ShareProgress");
+            Game.Run("wait 1");
+            Game.Run("click ShareCollection");
+            Game.Run("click ShareCollection");
+            Game.Run("click Home");
+            Game.Run("wait 1");
+            Game.Run("click ShareProgress");
+            Game.Run("wait 1");
+            Game.Run("click ShareCollection");
+            Game.Run("wait 1");
+            Assert.Equal(20, Data.coinsCollected);
+
+            Game.Run("click Home");
+            Game.Run("wait 60");
+            Game.Run("click ShareProgress");
+            Game.Run("wait 1");
+            Game.Run("click ShareCollection");
+            Game.Run("wait 1");
+            Assert.Equal(40, Data.coinsCollected);
+        }
+    }
+}
