@@ -215,7 +215,7 @@ internal sealed partial class GameScene
     }
 
     /// <summary>
-    /// "PauseScreen": the pop-up "PausePopUp" with "Unpause", "Home", "Restart" and the toggles
+    /// "PauseScreen": the pop-up "PausePopUp" with "Unpause", "Home" and the toggles
     /// "MusicPause" / "SoundPause"; the 3-2-1 countdown label.
     /// </summary>
     private void BuildPause(Transform root)
@@ -227,7 +227,6 @@ internal sealed partial class GameScene
         GameObject popUp = Make.Ui("PausePopUp", s);
         Make.Button(popUp.transform, "Unpause", guiController.OnUnpauseClick);
         Make.Button(popUp.transform, "Home", guiController.OnHomeClick);
-        Make.Button(popUp.transform, "Restart", gameController.OnRestartClick);
         Fields.Set(sound, "musicToggle_pause", Make.Toggle(popUp.transform, "MusicPause"));
         Fields.Set(sound, "soundToggle_pause", Make.Toggle(popUp.transform, "SoundPause"));
 
@@ -359,7 +358,7 @@ internal sealed partial class GameScene
 
     /// <summary>
     /// "ShareRecordScreen": the record picture, the best distance, "Share" (with the bonus icon
-    /// and its value) and "Home".
+    /// and its value), "Restart" (a new run on a fresh track) and "Home".
     /// </summary>
     private void BuildShareRecord(Transform root)
     {
@@ -373,6 +372,7 @@ internal sealed partial class GameScene
         shareIcons.Add(Make.Image(share.transform, "ShareIcon"));
         GameObject bonus = Make.Ui("ShareBonusIcon", share.transform);
         Fields.Set(gameDataManager, "shareScreenshotBonusValue", Make.Label(bonus.transform, "ShareBonusValue"));
+        Make.Button(s, "Restart", gameController.OnRestartClick);
         Make.Button(s, "Home", guiController.OnHomeClick);
 
         Fields.Set(screenshotHelper, "fullScreenWithGui", picture);
