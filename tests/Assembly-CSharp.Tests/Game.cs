@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using Assets.Scripts.Core;
+using Assets.Scripts.Level;
+using Assets.Scripts.Player;
 using Assets.Scripts.Tools;
 using Assets.Scripts.UI;
 using UnityEngine;
@@ -43,6 +46,7 @@ namespace Assets.Scripts.Tests
         public static void Relaunch(int seed = 1)
         {
             EngineHost.Reset();
+            ClearProcessState();
             UnityEngine.Random.InitState(seed);
             Scenes.Register();
             SceneManager.LoadScene(0);
@@ -60,6 +64,31 @@ namespace Assets.Scripts.Tests
                     "{\"selectedSkin\":0,\"unlockedSkins\":[0],\"coinsCollected\":0,\"distanceRecord\":0," +
                     "\"LastPrizeOpenedDate\":\"" + DateTime.Now.ToString("G") + "\"}");
             }, seed);
+        }
+
+        /// <summary>
+        /// What a new process starts without: EngineHost.Reset sends no OnDisable/OnDestroy, so the
+        /// old scene's handlers would stay on EventsManager's static events; and the game's statics.
+        /// </summary>
+        private static void ClearProcessState()
+        {
+            foreach (var field in typeof(EventsManager).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
+            {
+                if (typeof(Delegate).IsAssignableFrom(field.FieldType))
+                {
+                    field.SetValue(null, null);
+                }
+            }
+            GameController.move = false;
+            GameController.testAchievementsMode = false;
+            GuiController.paused = false;
+            GameoverScreen.reviveUsed = false;
+            ChunkGenerator.chunkGenerationInProgress = false;
+            PlayerTowerController.invincible = false;
+            PlayerTowerController.moveUpOnRevive = false;
+            PlayerMapLinker.needNewChunkFast = false;
+            typeof(Assets.Scripts.Themes.StageMeshData).GetField("prevMeshWasDifficult",
+                System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
         }
 
         public static string Run(string command)
