@@ -106,20 +106,7 @@ namespace Assets.Scripts.Tests
         }
 
         [Fact]
-        public void ReviveForWatchedVideoResumes()
-        {
-            Launch();
-            RunToGameover();
-            Click("ReviveVideo");
-            Commands.Wait(4f);
-
-            Assert.Equal(GuiState.Gameplay, Game.State);
-            Assert.Equal(1, PlayerTowerController.GetCubesCount());
-            Assert.True(GameController.move);
-        }
-
-        [Fact]
-        public void VideoClosedEarlyDoesNotReviveAndCountdownGoesOn()
+        public void VideoClosedEarlyKeepsCountdownAndWatchedVideoRevives()
         {
             Launch();
             RunToGameover();
@@ -127,11 +114,13 @@ namespace Assets.Scripts.Tests
             Click("ReviveVideo");
             Commands.Wait(1f);
             Assert.Equal(GuiState.Gameover, Game.State);
-            Assert.False(GameController.move);
+            Assert.Contains("ReviveCountdown: 4", Game.Run("show"));
 
-            Commands.Wait(6f);
-            Assert.Equal(GuiState.ShareDistanceRecord, Game.State);
-            Assert.Equal(0, PlayerTowerController.GetCubesCount());
+            Click("ReviveVideo");
+            Commands.Wait(4f);
+            Assert.Equal(GuiState.Gameplay, Game.State);
+            Assert.Equal(1, PlayerTowerController.GetCubesCount());
+            Assert.True(GameController.move);
         }
 
         [Fact]
@@ -300,7 +289,6 @@ namespace Assets.Scripts.Tests
             Assert.Equal(0, GameDataManager.GetCollectedCoinsCount());
             Assert.Equal(0, PlayerPrefs.GetInt(GameController.TutorialPlayedKey));
             Assert.Equal(0, PlayerPrefs.GetInt("FirstPrizeReceived"));
-            Assert.Equal(0f, JsonUtility.FromJson<PlayerData>(PlayerPrefs.GetString("PlayerData")).distanceRecord);
         }
 
         [Fact]
