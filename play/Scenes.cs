@@ -259,7 +259,7 @@ internal sealed partial class GameScene
             sfx.Add(Make.Obj("Sfx" + i, sounds.transform).AddComponent<AudioSource>());
         }
 
-        Fields.Set(playerController, "moveCurve", Make.Curve(0f, 0.1f, 0.3f, 1f));
+        Fields.Set(playerController, "moveCurve", Make.Curve(0f, 0f, 0.3f, 1f));
         playerController.facingRotationDelay = 0.5f;
         Fields.Set(playerController, "playerMeshController", playerTower);
 

@@ -32,6 +32,7 @@ namespace Assets.Scripts.Tests
         /// </summary>
         public static void Launch(Action prepare = null, int seed = 1)
         {
+            Unload();
             EngineHost.Reset();
             PlayerPrefs.DeleteAll();
             prepare?.Invoke();
@@ -42,11 +43,23 @@ namespace Assets.Scripts.Tests
         /// <summary>A new launch on the save the last one left.</summary>
         public static void Relaunch(int seed = 1)
         {
+            Unload();
             EngineHost.Reset();
             UnityEngine.Random.InitState(seed);
             Scenes.Register();
             SceneManager.LoadScene(0);
             Commands.Wait(3f);
+        }
+
+        /// <summary>
+        /// Ends the last launch as a new process would: its scene unloaded with OnDisable (which
+        /// takes the game's handlers off the static events) and no run going on.
+        /// </summary>
+        private static void Unload()
+        {
+            SceneManager.Register(-1, () => { });
+            SceneManager.LoadScene(-1);
+            Assets.Scripts.Core.GameController.move = false;
         }
 
         /// <summary>A launch on a save whose tutorial and first prize are behind it.</summary>

@@ -97,12 +97,12 @@ namespace Assets.Scripts.Player
       }
       
       /// <summary>
-      /// Called on release with the last pointer delta in pixels; a delta below 0.1, including any
-      /// leftward one, snaps to the nearest lane.
+      /// Called on release with the last pointer delta in pixels; a delta smaller than 0.1 either
+      /// way snaps to the nearest lane.
       /// </summary>
       public void RoundToLine(float delta)
       {
-         if (delta < 0.1f)
+         if (Mathf.Abs(delta) < 0.1f)
          {
             targetLine = Mathf.RoundToInt(position.x);
          }
