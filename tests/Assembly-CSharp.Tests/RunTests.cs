@@ -225,5 +225,70 @@ namespace Assets.Scripts.Tests
             Assert.Equal(GuiState.StartMenu, Game.State);
             Assert.Contains("BestScoreValue: Best " + distance, Game.Run("show"));
         }
+
+        [Fact]
+        public void ReleaseAfterAQuickDragCarriesOnToTheNextLaneEitherWay()
+        {
+            Play(1);
+            PlayerController player = Singleton<PlayerController>.Instance;
+
+            player.MoveHorizontal(-0.05f);
+            player.RoundToLine(-24f);
+            Assert.Equal(3f, Game.Field<float>(player, "targetLine"));
+
+            player.MoveHorizontal(0.05f);
+            player.RoundToLine(24f);
+            Assert.Equal(4f, Game.Field<float>(player, "targetLine"));
+
+            player.MoveHorizontal(0.05f);
+            player.RoundToLine(-0.05f);
+            Assert.Equal(4f, Game.Field<float>(player, "targetLine"));
+        }
+
+        [Fact]
+        public void BonusesSlowTimeBuryPitsAndAddGhostCubesAndAChestNeedsTenCubes()
+        {
+            Play(2);
+            var seen = new List<string>();
+            Action onSlow = () => seen.Add("slow");
+            Action onShovel = () => seen.Add("shovel");
+            Action<Transform> onGhost = t => seen.Add("ghost");
+            EventsManager.OnSlowMotionBonusCollected += onSlow;
+            EventsManager.OnShovelCollected += onShovel;
+            EventsManager.OnGhostCollected += onGhost;
+            float slowScale = 1f;
+            int buried = 0;
+            int ghosts = 0;
+            try
+            {
+                Singleton<GameController>.Instance.OnEnableTestAchievementsModeClick();
+                Singleton<PlayerTowerController>.Instance.OnEnableInvincibility(true);
+                CoinTrigger chest = null;
+                Steer(5, () => (chest = UnityEngine.Object.FindObjectsOfType<CoinTrigger>().FirstOrDefault(c => c.coinType == CoinType.Chest)) != null);
+                chest.OnPlayerEnter();
+                Assert.Equal(0, GameDataManager.GetCollectedCoinsCount());
+
+                Steer(60, () =>
+                {
+                    slowScale = Mathf.Min(slowScale, Time.timeScale);
+                    buried = Math.Max(buried, UnityEngine.Object.FindObjectsOfType<PitObstacleController>().Count(p => Game.Field<bool>(p, "buried")));
+                    ghosts = Math.Max(ghosts, UnityEngine.Object.FindObjectsOfType<CubeMeshHelper>().Count(h => h.ghost && h.transform.parent != null && h.transform.parent.parent == Singleton<PlayerTowerController>.Instance.transform));
+                    return seen.Contains("slow") && buried > 0 && ghosts > 0;
+                });
+            }
+            finally
+            {
+                EventsManager.OnSlowMotionBonusCollected -= onSlow;
+                EventsManager.OnShovelCollected -= onShovel;
+                EventsManager.OnGhostCollected -= onGhost;
+                GameController.testAchievementsMode = false;
+            }
+
+            Assert.Equal(0.5f, slowScale, 3);
+            Assert.Contains("shovel", seen);
+            Assert.True(buried > 0);
+            Assert.Contains("ghost", seen);
+            Assert.True(ghosts > 0);
+        }
     }
 }
