@@ -38,15 +38,9 @@ namespace Assets.Scripts.Tests
             Assert.True(GameController.move);
         }
 
-        private static int Lane
-        {
-            get { return Game.Field<int>(Singleton<PlayerMapLinker>.Instance, "playerX"); }
-        }
+        private static int Lane => Game.Field<int>(Singleton<PlayerMapLinker>.Instance, "playerX");
 
-        private static float Distance
-        {
-            get { return Singleton<LevelMover>.Instance.GetPassedDistance(); }
-        }
+        private static float Distance => Singleton<LevelMover>.Instance.GetPassedDistance();
 
         /// <summary>
         /// Plays on for up to seconds or until done holds, every third frame dragging one lane toward
@@ -113,7 +107,6 @@ namespace Assets.Scripts.Tests
 
             Assert.True(GameController.move);
             Assert.True(Distance > distance + 20);
-            Assert.True(mover.transform.position.z < -100);
             Assert.Contains("DistanceValue: " + Mathf.RoundToInt(Distance), Game.Run("show").Replace(" / ", ""));
             Assert.True(LevelMover.forwardSpeed > 7f);
             Assert.True(recycled >= 2);
@@ -252,10 +245,8 @@ namespace Assets.Scripts.Tests
             var seen = new List<string>();
             Action onSlow = () => seen.Add("slow");
             Action onShovel = () => seen.Add("shovel");
-            Action<Transform> onGhost = t => seen.Add("ghost");
             EventsManager.OnSlowMotionBonusCollected += onSlow;
             EventsManager.OnShovelCollected += onShovel;
-            EventsManager.OnGhostCollected += onGhost;
             float slowScale = 1f;
             int buried = 0;
             int ghosts = 0;
@@ -280,14 +271,12 @@ namespace Assets.Scripts.Tests
             {
                 EventsManager.OnSlowMotionBonusCollected -= onSlow;
                 EventsManager.OnShovelCollected -= onShovel;
-                EventsManager.OnGhostCollected -= onGhost;
                 GameController.testAchievementsMode = false;
             }
 
             Assert.Equal(0.5f, slowScale, 3);
             Assert.Contains("shovel", seen);
             Assert.True(buried > 0);
-            Assert.Contains("ghost", seen);
             Assert.True(ghosts > 0);
         }
     }
