@@ -42,6 +42,14 @@ namespace Assets.Scripts.Tests
         /// <summary>A new launch on the save the last one left.</summary>
         public static void Relaunch(int seed = 1)
         {
+            // A new process starts with no handlers on the game's static events.
+            foreach (var field in typeof(EventsManager).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
+            {
+                if (typeof(Delegate).IsAssignableFrom(field.FieldType))
+                {
+                    field.SetValue(null, null);
+                }
+            }
             EngineHost.Reset();
             UnityEngine.Random.InitState(seed);
             Scenes.Register();

@@ -154,8 +154,8 @@ namespace Assets.Scripts.Level
             if (playerData.distanceRecord < 5)
                 return;
 
-            // The tutorial distance is in score units, but it is added here as world units.
-            previousRecordMark.localPosition = new Vector3(0, 0, tutorialDistancePassed + playerData.distanceRecord / DistanceModifier);
+            // Both distances are in score units; their sum is turned into world units.
+            previousRecordMark.localPosition = new Vector3(0, 0, (tutorialDistancePassed + playerData.distanceRecord) / DistanceModifier);
             previousRecordMark.gameObject.SetActive(true);
         }
 
