@@ -6,9 +6,6 @@ namespace UnityEngine
     /// <summary>How a curve continues before its first key and after its last.</summary>
     public enum WrapMode
     {
-        Default = 0,
-        Once = 1,
-        Clamp = 1,
         Loop = 2,
         PingPong = 4,
         ClampForever = 8,
@@ -30,14 +27,6 @@ namespace UnityEngine
             m_Value = value;
             m_InTangent = 0f;
             m_OutTangent = 0f;
-        }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            m_Time = time;
-            m_Value = value;
-            m_InTangent = inTangent;
-            m_OutTangent = outTangent;
         }
 
         public float time { get => m_Time; set => m_Time = value; }
@@ -79,42 +68,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Number of keys.</summary>
-        public int length => m_Keys == null ? 0 : m_Keys.Length;
-
-        public Keyframe this[int index] => m_Keys[index];
-
-        public WrapMode preWrapMode { get => m_PreWrapMode; set => m_PreWrapMode = value; }
         public WrapMode postWrapMode { get => m_PostWrapMode; set => m_PostWrapMode = value; }
-
-        /// <summary>A straight line from (timeStart, valueStart) to (timeEnd, valueEnd).</summary>
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(
-                new Keyframe(timeStart, valueStart, 0f, slope),
-                new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        /// <summary>An S-curve from (timeStart, valueStart) to (timeEnd, valueEnd) with flat ends.</summary>
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        }
-
-        /// <summary>A flat line at value from timeStart to timeEnd.</summary>
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return Linear(timeStart, value, timeEnd, value);
-        }
 
         /// <summary>The curve's value at time.</summary>
         public float Evaluate(float time)

@@ -6,18 +6,12 @@ namespace UnityEngine
     /// <summary>How volume falls off with distance (stored only).</summary>
     public enum AudioRolloffMode
     {
-        Logarithmic = 0,
         Linear = 1,
-        Custom = 2,
     }
 
     /// <summary>A sound asset; only its name matters here.</summary>
     public class AudioClip : Object
     {
-        public AudioClip()
-        {
-        }
-
         /// <summary>A clip with the given name.</summary>
         public AudioClip(string name)
         {

@@ -19,7 +19,5 @@ namespace UnityEngine
                 EngineHost.EnabledChanged(this);
             }
         }
-
-        public bool isActiveAndEnabled => m_Enabled && owner != null && owner.activeInHierarchy;
     }
 }

@@ -18,12 +18,6 @@ namespace UnityEngine
 
         public Transform transform => owner?.transform;
 
-        public string tag
-        {
-            get => owner.tag;
-            set => owner.tag = value;
-        }
-
         internal override string GetName() => owner != null ? owner.name : base.GetName();
 
         internal override void SetName(string value)
@@ -38,22 +32,10 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string tag) => owner.CompareTag(tag);
-
         public T GetComponent<T>() => owner.GetComponent<T>();
-
-        public Component GetComponent(Type type) => owner.GetComponent(type);
-
-        public T[] GetComponents<T>() => owner.GetComponents<T>();
 
         public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
 
-        public T GetComponentInChildren<T>(bool includeInactive) => owner.GetComponentInChildren<T>(includeInactive);
-
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
-
-        public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
     }
 }

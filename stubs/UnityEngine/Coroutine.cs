@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Coroutine and yield instructions (YieldInstruction, WaitForSeconds, WaitForSecondsRealtime, WaitForEndOfFrame, AsyncOperation).
+// Stand-in for UnityEngine's Coroutine and yield instructions (YieldInstruction, WaitForSeconds, WaitForEndOfFrame, AsyncOperation).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -16,7 +16,6 @@ namespace UnityEngine
         {
             NextFrame,
             ScaledTime,
-            RealTime,
             EndOfFrame,
             Routine
         }
@@ -49,17 +48,6 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Waits the given seconds of unscaled time.</summary>
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float seconds;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            seconds = time;
-        }
-    }
-
     /// <summary>Waits until the end of the frame, after LateUpdate.</summary>
     public sealed class WaitForEndOfFrame : YieldInstruction
     {
@@ -68,6 +56,5 @@ namespace UnityEngine
     /// <summary>An engine operation; every one here is already done.</summary>
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone => true;
     }
 }

@@ -150,12 +150,6 @@ namespace UnityEngine
             Input.pending.Add(key);
         }
 
-        /// <summary>OnApplicationPause(paused) to every live component that has it.</summary>
-        public static void Pause(bool paused)
-        {
-            Send(m => m.OnApplicationPause, new object[] { paused });
-        }
-
         /// <summary>OnApplicationQuit to every live component, PlayerPrefs.Save(), then HasQuit = true.</summary>
         public static void Quit()
         {
@@ -465,17 +459,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine coroutine in coroutines)
-            {
-                if (coroutine.owner == owner && ReferenceEquals(coroutine.routine, routine))
-                {
-                    coroutine.done = true;
-                }
-            }
-        }
-
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine coroutine in coroutines)
@@ -750,8 +733,6 @@ namespace UnityEngine
                     return !endOfFrame && frame >= coroutine.resumeFrame;
                 case Coroutine.Wait.ScaledTime:
                     return !endOfFrame && frame >= coroutine.resumeFrame && Time.timeValue >= coroutine.resumeTime;
-                case Coroutine.Wait.RealTime:
-                    return !endOfFrame && frame >= coroutine.resumeFrame && Time.unscaledTimeValue >= coroutine.resumeTime;
                 default:
                     return !endOfFrame && (coroutine.waitFor == null || coroutine.waitFor.done);
             }
@@ -798,10 +779,6 @@ namespace UnityEngine
                     case WaitForSeconds seconds:
                         coroutine.wait = Coroutine.Wait.ScaledTime;
                         coroutine.resumeTime = Time.timeValue + seconds.seconds;
-                        return;
-                    case WaitForSecondsRealtime seconds:
-                        coroutine.wait = Coroutine.Wait.RealTime;
-                        coroutine.resumeTime = Time.unscaledTimeValue + seconds.seconds;
                         return;
                     case WaitForEndOfFrame _:
                         coroutine.wait = Coroutine.Wait.EndOfFrame;
@@ -862,7 +839,6 @@ namespace UnityEngine
             public readonly MethodInfo LateUpdate;
             public readonly MethodInfo OnDisable;
             public readonly MethodInfo OnDestroy;
-            public readonly MethodInfo OnApplicationPause;
             public readonly MethodInfo OnApplicationQuit;
             public readonly bool InFrame;
 
@@ -876,7 +852,6 @@ namespace UnityEngine
                 LateUpdate = Find(type, "LateUpdate", Type.EmptyTypes);
                 OnDisable = Find(type, "OnDisable", Type.EmptyTypes);
                 OnDestroy = Find(type, "OnDestroy", Type.EmptyTypes);
-                OnApplicationPause = Find(type, "OnApplicationPause", new[] { typeof(bool) });
                 OnApplicationQuit = Find(type, "OnApplicationQuit", Type.EmptyTypes);
                 InFrame = Start != null || FixedUpdate != null || Update != null || LateUpdate != null;
             }

@@ -176,24 +176,6 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        /// <summary>This object, then its parents; only objects active in the hierarchy.</summary>
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transformComponent; t != null; t = t.parentTransform)
-            {
-                if (!t.owner.activeInHierarchy)
-                {
-                    continue;
-                }
-                T found = t.owner.GetComponent<T>();
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return default;
-        }
-
         private static bool Collect<T>(GameObject go, bool includeInactive, List<T> result, bool firstOnly)
         {
             if (!includeInactive && !go.activeInHierarchy)

@@ -6,7 +6,6 @@ namespace UnityEngine
     /// <summary>Keys the game asks about.</summary>
     public enum KeyCode
     {
-        None = 0,
         Escape = 27
     }
 

@@ -34,11 +34,6 @@ namespace UnityEngine
         {
         }
 
-        public Material(Shader shader)
-        {
-            this.shader = shader;
-        }
-
         /// <summary>A copy of source with its name and every stored property.</summary>
         public Material(Material source)
         {
@@ -72,13 +67,9 @@ namespace UnityEngine
         public void SetColor(int nameID, Color value) => Colors[nameID] = value;
         public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
 
-        /// <summary>The stored float (0 when never set).</summary>
-        public float GetFloat(int nameID) => Floats.TryGetValue(nameID, out float f) ? f : 0f;
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public void SetFloat(int nameID, float value) => Floats[nameID] = value;
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
 
-        public Vector2 GetTextureOffset(string name) => Offsets.TryGetValue(Shader.PropertyToID(name), out Vector2 v) ? v : Vector2.zero;
         public void SetTextureOffset(string name, Vector2 value) => Offsets[Shader.PropertyToID(name)] = value;
     }
 
@@ -88,6 +79,5 @@ namespace UnityEngine
         private readonly Dictionary<int, Texture> textures = new Dictionary<int, Texture>();
 
         public void SetTexture(int nameID, Texture value) => textures[nameID] = value;
-        public Texture GetTexture(int nameID) => textures.TryGetValue(nameID, out Texture t) ? t : null;
     }
 }

@@ -7,11 +7,5 @@ namespace UnityEngine
         public Mesh()
         {
         }
-
-        /// <summary>A mesh with the given name.</summary>
-        public Mesh(string name)
-        {
-            this.name = name;
-        }
     }
 }

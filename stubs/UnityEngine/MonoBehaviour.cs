@@ -14,11 +14,6 @@ namespace UnityEngine
             EngineHost.StopCoroutine(this, routine);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            EngineHost.StopCoroutine(this, routine);
-        }
-
         public void StopAllCoroutines()
         {
             EngineHost.StopAllCoroutines(this);

@@ -47,33 +47,9 @@ namespace UnityEngine
 
         public override string ToString() => GetName() + " (" + GetType().FullName + ")";
 
-        /// <summary>Clones an object; a GameObject or component clones its whole hierarchy as a live scene object.</summary>
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, false, default, default);
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Cloner.Clone(original, null, false, false, default, default);
-        }
-
-        /// <summary>Clones under parent, keeping the original's local position, rotation and scale.</summary>
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Cloner.Clone(original, parent, false, false, default, default);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Cloner.Clone(original, parent, worldPositionStays, false, default, default);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Cloner.Clone(original, null, false, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Cloner.Clone(original, parent, false, true, position, rotation);
         }
 
         /// <summary>Destroys obj at the end of the current frame.</summary>
@@ -86,12 +62,6 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t)
         {
             EngineHost.ScheduleDestroy(obj, t);
-        }
-
-        /// <summary>Destroys obj at once.</summary>
-        public static void DestroyImmediate(Object obj)
-        {
-            EngineHost.DestroyNow(obj);
         }
 
         /// <summary>The first component (or GameObject) of the type on an object active in the scene; prefabs are not searched.</summary>

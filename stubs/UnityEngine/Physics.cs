@@ -25,11 +25,6 @@ namespace UnityEngine
     /// <summary>A collider; nothing collides here.</summary>
     public class Collider : Component
     {
-        [SerializeField] private bool m_Enabled = true;
-
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-
-        [field: SerializeField] public bool isTrigger { get; set; }
     }
 
     /// <summary>A box collider.</summary>

@@ -11,8 +11,5 @@ namespace UnityEngine
         {
             level = index;
         }
-
-        /// <summary>The stored level (0 until set).</summary>
-        public static int GetQualityLevel() => level;
     }
 }

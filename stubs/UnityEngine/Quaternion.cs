@@ -46,46 +46,6 @@ namespace UnityEngine
             return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
         }
 
-        /// <summary>The angles in degrees, each in [0, 360), that Euler turns back into this rotation.</summary>
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                float r12 = 2f * (y * z - w * x);
-                float ex;
-                float ey;
-                float ez;
-                if (Math.Abs(r12) < 0.999999f)
-                {
-                    ex = (float)Math.Asin(-r12);
-                    ey = (float)Math.Atan2(2f * (x * z + w * y), 1f - 2f * (x * x + y * y));
-                    ez = (float)Math.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z));
-                }
-                else
-                {
-                    // Looking straight up or down: z is folded into y.
-                    ex = r12 < 0f ? Mathf.PI * 0.5f : -Mathf.PI * 0.5f;
-                    ey = (float)Math.Atan2(-2f * (x * z - w * y), 1f - 2f * (y * y + z * z));
-                    ez = 0f;
-                }
-                return new Vector3(WrapDegrees(ex * Mathf.Rad2Deg), WrapDegrees(ey * Mathf.Rad2Deg), WrapDegrees(ez * Mathf.Rad2Deg));
-            }
-            set
-            {
-                this = Euler(value);
-            }
-        }
-
-        private static float WrapDegrees(float a)
-        {
-            a %= 360f;
-            if (a < 0f)
-            {
-                a += 360f;
-            }
-            return a >= 360f ? 0f : a;
-        }
-
         /// <summary>Rotation whose forward (z) axis is forward and whose up axis leans toward upwards.</summary>
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
@@ -102,9 +62,6 @@ namespace UnityEngine
             Vector3 u = Vector3.Cross(f, r);
             return FromAxes(r, u, f);
         }
-
-        /// <summary>LookRotation with Vector3.up.</summary>
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
         /// <summary>Quaternion of the rotation matrix whose columns are r, u and f.</summary>
         private static Quaternion FromAxes(Vector3 r, Vector3 u, Vector3 f)
@@ -144,21 +101,11 @@ namespace UnityEngine
             return m < 1e-9f ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
         }
 
-        /// <summary>This rotation at unit length.</summary>
-        public Quaternion normalized => Normalize(this);
-
         /// <summary>Dot product of the four components.</summary>
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
         /// <summary>The opposite rotation.</summary>
         public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
-
-        /// <summary>Angle in degrees between two rotations.</summary>
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-            return d > 0.999999f ? 0f : (float)(Math.Acos(d) * 2.0 * Mathf.Rad2Deg);
-        }
 
         /// <summary>Normalised linear interpolation along the shorter way, t clamped to [0, 1].</summary>
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
@@ -170,27 +117,6 @@ namespace UnityEngine
                 a.y + (b.y * sign - a.y) * t,
                 a.z + (b.z * sign - a.z) * t,
                 a.w + (b.w * sign - a.w) * t));
-        }
-
-        /// <summary>Spherical interpolation along the shorter way, t clamped to [0, 1].</summary>
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float dot = Dot(a, b);
-            if (dot < 0f)
-            {
-                dot = -dot;
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-            }
-            if (dot > 0.9995f)
-            {
-                return Lerp(a, b, t);
-            }
-            double theta = Math.Acos(dot);
-            double sin = Math.Sin(theta);
-            float wa = (float)(Math.Sin((1 - t) * theta) / sin);
-            float wb = (float)(Math.Sin(t * theta) / sin);
-            return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
         }
 
         /// <summary>The rotation rhs followed by lhs.</summary>
@@ -210,10 +136,6 @@ namespace UnityEngine
             Vector3 t = 2f * Vector3.Cross(q, point);
             return point + rotation.w * t + Vector3.Cross(q, t);
         }
-
-        /// <summary>True when both describe nearly the same rotation.</summary>
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
 
         public bool Equals(Quaternion other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
         public override bool Equals(object other) => other is Quaternion q && Equals(q);

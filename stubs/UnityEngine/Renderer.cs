@@ -45,9 +45,6 @@ namespace UnityEngine
         {
             propertyBlock = properties;
         }
-
-        /// <summary>The block last given to SetPropertyBlock (null if none).</summary>
-        public MaterialPropertyBlock GetPropertyBlock() => propertyBlock;
     }
 
     /// <summary>Renderer for a MeshFilter's mesh.</summary>
@@ -64,7 +61,6 @@ namespace UnityEngine
     /// <summary>Renderer for a sprite, with a tint colour.</summary>
     public class SpriteRenderer : Renderer
     {
-        [field: SerializeField] public Sprite sprite { get; set; }
         [field: SerializeField] public Color color { get; set; } = Color.white;
     }
 

@@ -8,10 +8,8 @@ namespace UnityEngine
     /// <summary>Pixel formats (stored only).</summary>
     public enum TextureFormat
     {
-        Alpha8 = 1,
         RGB24 = 3,
         RGBA32 = 4,
-        ARGB32 = 5,
     }
 
     /// <summary>A texture asset with a size.</summary>
@@ -61,11 +59,6 @@ namespace UnityEngine
 
         /// <summary>Does nothing.</summary>
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
-        {
-        }
-
-        /// <summary>Does nothing.</summary>
-        public void Apply()
         {
         }
 

@@ -18,21 +18,11 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public Vector3(float x, float y)
-        {
-            this.x = x;
-            this.y = y;
-            z = 0f;
-        }
-
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
         public static Vector3 one => new Vector3(1f, 1f, 1f);
         public static Vector3 up => new Vector3(0f, 1f, 0f);
-        public static Vector3 down => new Vector3(0f, -1f, 0f);
-        public static Vector3 left => new Vector3(-1f, 0f, 0f);
         public static Vector3 right => new Vector3(1f, 0f, 0f);
         public static Vector3 forward => new Vector3(0f, 0f, 1f);
-        public static Vector3 back => new Vector3(0f, 0f, -1f);
 
         /// <summary>Length of the vector.</summary>
         public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
@@ -48,12 +38,6 @@ namespace UnityEngine
         {
             float m = v.magnitude;
             return m > 1e-5f ? v / m : zero;
-        }
-
-        /// <summary>Scales this vector to length 1.</summary>
-        public void Normalize()
-        {
-            this = Normalize(this);
         }
 
         /// <summary>Linear interpolation with t clamped to [0, 1].</summary>
@@ -100,21 +84,6 @@ namespace UnityEngine
             return dir * (ma + (mb - ma) * t);
         }
 
-        /// <summary>Moves current toward target by at most maxDistanceDelta.</summary>
-        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-        {
-            Vector3 d = target - current;
-            float m = d.magnitude;
-            if (m <= maxDistanceDelta || m == 0f)
-            {
-                return target;
-            }
-            return current + d / m * maxDistanceDelta;
-        }
-
-        /// <summary>Distance between two points.</summary>
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-
         /// <summary>Dot product.</summary>
         public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 
@@ -129,7 +98,6 @@ namespace UnityEngine
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);

@@ -1,14 +1,13 @@
-// Stand-in for UnityEngine.Audio's AudioMixer and AudioMixerGroup: named groups and stored parameters.
+// Stand-in for UnityEngine.Audio's AudioMixer and AudioMixerGroup: a mixer asset with named groups.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Audio
 {
-    /// <summary>A mixer asset holding named groups; parameters set on it are stored.</summary>
+    /// <summary>A mixer asset holding named groups.</summary>
     public class AudioMixer : Object
     {
         private readonly List<AudioMixerGroup> groups = new List<AudioMixerGroup>();
-        private readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
 
         /// <summary>A mixer with a "Master" group and one group per given name (host side).</summary>
         public AudioMixer(params string[] groupNames)
@@ -29,16 +28,6 @@ namespace UnityEngine.Audio
         }
 
         private string Path(AudioMixerGroup group) => group.name == "Master" ? "Master" : "Master/" + group.name;
-
-        /// <summary>Stores the value; returns true.</summary>
-        public bool SetFloat(string name, float value)
-        {
-            parameters[name] = value;
-            return true;
-        }
-
-        /// <summary>The stored value; false when it was never set.</summary>
-        public bool GetFloat(string name, out float value) => parameters.TryGetValue(name, out value);
     }
 
     /// <summary>A group of a mixer.</summary>

@@ -20,11 +20,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => Calls.Add(call);
 
-        /// <summary>Removes every registration of call.</summary>
-        public void RemoveListener(UnityAction call) => Calls.RemoveAll(c => c == call);
-
-        public void RemoveAllListeners() => Calls.Clear();
-
         /// <summary>Calls every listener (a listener added meanwhile waits for the next Invoke).</summary>
         public void Invoke()
         {
@@ -44,11 +39,6 @@ namespace UnityEngine.Events
         private List<UnityAction<T0>> Calls => m_Calls ??= new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => Calls.Add(call);
-
-        /// <summary>Removes every registration of call.</summary>
-        public void RemoveListener(UnityAction<T0> call) => Calls.RemoveAll(c => c == call);
-
-        public void RemoveAllListeners() => Calls.Clear();
 
         /// <summary>Calls every listener with arg0.</summary>
         public void Invoke(T0 arg0)
