@@ -23,22 +23,10 @@ namespace GooglePlayGames
             get { return "Local Player"; }
         }
 
-        /// <summary>The player's id.</summary>
-        public string id
-        {
-            get { return "local_player"; }
-        }
-
         /// <summary>Signs in; the callback gets true.</summary>
         public void Authenticate(Action<bool> callback)
         {
             platform.Authenticate((ok, error) => callback(ok));
-        }
-
-        /// <summary>Signs in; the callback gets true and an empty error.</summary>
-        public void Authenticate(Action<bool, string> callback)
-        {
-            platform.Authenticate(callback);
         }
 
         internal void SetAuthenticated(bool value)

@@ -1,4 +1,4 @@
-// Stand-in for TMPro's TMP_Text, TextMeshProUGUI and TextMeshPro: text labels that store their text and size.
+// Stand-in for TMPro's TMP_Text and TextMeshProUGUI: text labels that store their text and size.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -26,11 +26,6 @@ namespace TMPro
 
     /// <summary>A text label on a UI canvas.</summary>
     public class TextMeshProUGUI : TMP_Text
-    {
-    }
-
-    /// <summary>A text label in the 3D scene.</summary>
-    public class TextMeshPro : TMP_Text
     {
     }
 }

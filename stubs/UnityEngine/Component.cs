@@ -1,6 +1,4 @@
-// Stand-in for UnityEngine's Component: the link to its GameObject, transform, tag and component look-ups.
-using System;
-
+// Stand-in for UnityEngine's Component: the link to its GameObject, transform and component look-ups.
 namespace UnityEngine
 {
     /// <summary>Something attached to a GameObject.</summary>

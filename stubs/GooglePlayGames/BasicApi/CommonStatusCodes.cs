@@ -4,6 +4,5 @@ namespace GooglePlayGames.BasicApi
     /// <summary>Status of a games service call.</summary>
     public enum CommonStatusCodes
     {
-        Success = 0,
     }
 }

@@ -4,6 +4,5 @@ namespace GooglePlayGames.BasicApi
     /// <summary>Outcome of a games service request.</summary>
     public enum ResponseStatus
     {
-        Success = 1,
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine.Purchasing
     {
         Consumable,
         NonConsumable,
-        Subscription,
     }
 
     /// <summary>A product's id and type.</summary>

@@ -1,14 +1,11 @@
-// Stand-in for UnityEngine.Serialization's FormerlySerializedAs: an old field name for the serializer; no effect.
+// Stand-in for UnityEngine.Serialization's FormerlySerializedAs (its namespace is imported by BackgroundSoundController; the attribute is unused).
 using System;
 
 namespace UnityEngine.Serialization
 {
-    /// <summary>Names the field had before; no effect here.</summary>
+    /// <summary>Names the field had before; unused here.</summary>
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class FormerlySerializedAsAttribute : Attribute
     {
-        public FormerlySerializedAsAttribute(string oldName)
-        {
-        }
     }
 }

@@ -16,8 +16,6 @@ namespace UnityEngine.SocialPlatforms
 
         ILeaderboard CreateLeaderboard();
 
-        void LoadScores(ILeaderboard board, Action<bool> callback);
-
         void ShowAchievementsUI();
 
         void ShowLeaderboardUI();
@@ -26,15 +24,9 @@ namespace UnityEngine.SocialPlatforms
     /// <summary>The player on this device.</summary>
     public interface ILocalUser
     {
-        string userName { get; }
-
-        string id { get; }
-
         bool authenticated { get; }
 
         void Authenticate(Action<bool> callback);
-
-        void Authenticate(Action<bool, string> callback);
     }
 
     /// <summary>An achievement and the player's progress in it (percent).</summary>
@@ -60,8 +52,6 @@ namespace UnityEngine.SocialPlatforms
     /// <summary>The period of a leaderboard's scores.</summary>
     public enum TimeScope
     {
-        Today,
-        Week,
         AllTime,
     }
 }
