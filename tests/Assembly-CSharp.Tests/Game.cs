@@ -44,7 +44,6 @@ namespace Assets.Scripts.Tests
         public static void Launch(Action prepare = null, int seed = 1)
         {
             Unload();
-            EngineHost.Reset();
             PlayerPrefs.DeleteAll();
             prepare?.Invoke();
             PlayerPrefs.Save();
@@ -65,13 +64,12 @@ namespace Assets.Scripts.Tests
 
         /// <summary>
         /// Ends the last launch as a new process would: its scene unloaded with OnDisable (which
-        /// takes the game's handlers off the static events) and no run going on.
+        /// takes the game's handlers off the static events).
         /// </summary>
         private static void Unload()
         {
             SceneManager.Register(-1, () => { });
             SceneManager.LoadScene(-1);
-            Assets.Scripts.Core.GameController.move = false;
         }
 
         /// <summary>A launch on a save whose tutorial and first prize are behind it.</summary>
