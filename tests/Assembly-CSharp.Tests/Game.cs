@@ -72,16 +72,21 @@ namespace Assets.Scripts.Tests
             SceneManager.LoadScene(-1);
         }
 
-        /// <summary>A launch on a save whose tutorial and first prize are behind it.</summary>
-        public static void LaunchPlayed(int seed = 1)
+        /// <summary>
+        /// A launch on a save whose tutorial (and, unless firstPrize is 0, first prize) is behind it,
+        /// holding these coins, record and skins, its last prize taken at prizeDate (default now).
+        /// </summary>
+        public static void LaunchPlayed(int coins = 0, float record = 0, string owned = "0", int selected = 0,
+            string prizeDate = null, int firstPrize = 1, int seed = 1)
         {
             Launch(() =>
             {
                 PlayerPrefs.SetInt("TutorialPlayedKey", 1);
-                PlayerPrefs.SetInt("FirstPrizeReceived", 1);
-                PlayerPrefs.SetString("PlayerData",
-                    "{\"selectedSkin\":0,\"unlockedSkins\":[0],\"coinsCollected\":0,\"distanceRecord\":0," +
-                    "\"LastPrizeOpenedDate\":\"" + DateTime.Now.ToString("G") + "\"}");
+                PlayerPrefs.SetInt("FirstPrizeReceived", firstPrize);
+                PlayerPrefs.SetString("PlayerData", "{\"selectedSkin\":" + selected + ",\"unlockedSkins\":[" + owned +
+                    "],\"coinsCollected\":" + coins + ",\"distanceRecord\":" +
+                    record.ToString(System.Globalization.CultureInfo.InvariantCulture) +
+                    ",\"LastPrizeOpenedDate\":\"" + (prizeDate ?? DateTime.Now.ToString("G")) + "\"}");
             }, seed);
         }
 

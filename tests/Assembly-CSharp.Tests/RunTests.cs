@@ -17,22 +17,10 @@ namespace Assets.Scripts.Tests
     /// <summary>A whole run from the start: launch, play, steer, what the track brings, game over.</summary>
     public class RunTests
     {
-        private static void LaunchWith(int coins, float record, SkinType skin, int seed = 1)
-        {
-            Game.Launch(() =>
-            {
-                PlayerPrefs.SetInt("TutorialPlayedKey", 1);
-                PlayerPrefs.SetInt("FirstPrizeReceived", 1);
-                PlayerPrefs.SetString("PlayerData", "{\"selectedSkin\":" + (int)skin + ",\"unlockedSkins\":[0," + (int)skin +
-                    "],\"coinsCollected\":" + coins + ",\"distanceRecord\":" + record + ",\"LastPrizeOpenedDate\":\"" +
-                    DateTime.Now.ToString("G") + "\"}");
-            }, seed);
-        }
-
         /// <summary>Launches a played save and presses Play; returns once the run moves.</summary>
         internal static void Play(int seed)
         {
-            Game.LaunchPlayed(seed);
+            Game.LaunchPlayed(seed: seed);
             Game.Run("click Play");
             Commands.Wait(1.5f);
             Assert.True(GameController.move);
@@ -83,7 +71,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void LaunchShowsSavedRecordCoinsAndSkin()
         {
-            LaunchWith(15, 40, SkinType.Cat);
+            Game.LaunchPlayed(coins: 15, record: 40, owned: "0," + (int)SkinType.Cat, selected: (int)SkinType.Cat);
 
             string show = Game.Run("show");
             Assert.Equal(GuiState.StartMenu, Game.State);

@@ -17,18 +17,6 @@ namespace Assets.Scripts.Tests
     /// <summary>The screens around a run: game over and revive, pause, back key, sharing, settings, achievements.</summary>
     public class ScreensTests
     {
-        /// <summary>A played save with coins and a distance record.</summary>
-        private static void Launch(int coins = 0, int record = 0)
-        {
-            Game.Launch(() =>
-            {
-                PlayerPrefs.SetInt("TutorialPlayedKey", 1);
-                PlayerPrefs.SetInt("FirstPrizeReceived", 1);
-                PlayerPrefs.SetString("PlayerData", "{\"selectedSkin\":0,\"unlockedSkins\":[0],\"coinsCollected\":" + coins +
-                    ",\"distanceRecord\":" + record + ",\"LastPrizeOpenedDate\":\"" + DateTime.Now.ToString("G") + "\"}");
-            });
-        }
-
         /// <summary>Plays a run kept alive by the invincibility cheat up to a distance, then lets it end; returns its distance.</summary>
         private static float RunToGameover(float distance = 25f)
         {
@@ -73,7 +61,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void GameoverCountdownSavesRunAndShowsRecordThenMenu()
         {
-            Launch();
+            Game.LaunchPlayed();
             float distance = RunToGameover();
             Assert.Equal(GuiState.Gameover, Game.State);
 
@@ -92,7 +80,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void ReviveForGoldTakesCostAndResumesWithOneCube()
         {
-            Launch(coins: 500);
+            Game.LaunchPlayed(coins: 500);
             RunToGameover();
             int coins = GameDataManager.GetCollectedCoinsCount();
             Click("ReviveGold");
@@ -108,7 +96,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void VideoClosedEarlyKeepsCountdownAndWatchedVideoRevives()
         {
-            Launch();
+            Game.LaunchPlayed();
             RunToGameover();
             PsdkWrapper.NextRewardWatched = false;
             Click("ReviveVideo");
@@ -126,7 +114,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void CanReviveOnlyOnceAfterTwentyAndSixtyPercentOfRecord()
         {
-            Launch(coins: 10, record: 100);
+            Game.LaunchPlayed(coins: 10, record: 100);
             var screen = Game.Field<GameoverScreen>(Singleton<GameController>.Instance, "gameoverScreen");
             Assert.False(screen.CanRevive(19f));
             Assert.False(screen.CanRevive(59f));
@@ -152,7 +140,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void PauseStopsTimeAndUnpauseCountsDownAndRestoresIt()
         {
-            Launch();
+            Game.LaunchPlayed();
             Click("Play");
             Commands.Wait(2f);
             Click("Pause");
@@ -175,7 +163,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void RestartFromRecordScreenStartsFreshRun()
         {
-            Launch();
+            Game.LaunchPlayed();
             RunToGameover();
             Commands.Wait(5.5f);
             Click("Restart");
@@ -189,7 +177,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void BackKeyPausesRunGoesHomeAndQuitsFromMenu()
         {
-            Launch();
+            Game.LaunchPlayed();
             Click("Play");
             Commands.Wait(2f);
             Game.Run("key Escape");
@@ -212,7 +200,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void ShareRecordHandsPictureAndLinkAndPaysBonusOnce()
         {
-            Launch();
+            Game.LaunchPlayed();
             RunToGameover();
             Commands.Wait(5.5f);
             string picture = Path.Combine(Application.persistentDataPath, "Record.png");
@@ -233,7 +221,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void SettingsButtonsSignOutInAndOpenTheirAddresses()
         {
-            Launch();
+            Game.LaunchPlayed();
             Click("Settings");
             Commands.Wait(1f);
             Click("SignIn");
@@ -261,7 +249,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void ToggleStatePersistsAcrossRelaunch()
         {
-            Launch();
+            Game.LaunchPlayed();
             Click("Settings");
             Commands.Wait(1f);
             Click("Music");
@@ -279,7 +267,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void ClearSavesResetsProfileAndFlagsAndQuits()
         {
-            Launch(coins: 300, record: 40);
+            Game.LaunchPlayed(coins: 300, record: 40);
             Click("Settings");
             Commands.Wait(1f);
             Click("ClearSaves");
@@ -294,7 +282,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void TestAchievementsModeShowsCheatsAndServiceScreensPrintWhatIsKept()
         {
-            Launch();
+            Game.LaunchPlayed();
             Click("Settings");
             Commands.Wait(1f);
             Click("TestAchievementsMode");
@@ -314,7 +302,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void RecordIsReportedAndAchievementsUnlockAtThresholdOnce()
         {
-            Launch();
+            Game.LaunchPlayed();
             var kept = Game.Field<Dictionary<string, long>>(PlayGamesPlatform.Instance, "bestScores");
             var progress = Game.Field<Dictionary<string, double>>(PlayGamesPlatform.Instance, "achievementProgress");
             kept.Clear();

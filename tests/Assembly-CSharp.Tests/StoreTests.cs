@@ -15,18 +15,6 @@ namespace Assets.Scripts.Tests
     /// <summary>Skins, the coin store, the daily prize and sharing the collection, pressed as a user would.</summary>
     public class StoreTests
     {
-        /// <summary>A played save with these coins, owned skins and last prize date.</summary>
-        private static void LaunchWith(int coins, string owned = "0", string prizeDate = null, int firstPrize = 1)
-        {
-            Game.Launch(() =>
-            {
-                PlayerPrefs.SetInt("TutorialPlayedKey", 1);
-                PlayerPrefs.SetInt("FirstPrizeReceived", firstPrize);
-                PlayerPrefs.SetString("PlayerData", "{\"selectedSkin\":0,\"unlockedSkins\":[" + owned + "],\"coinsCollected\":" + coins +
-                    ",\"distanceRecord\":0,\"LastPrizeOpenedDate\":\"" + (prizeDate ?? DateTime.Now.ToString("G")) + "\"}");
-            });
-        }
-
         private static PlayerData Data
         {
             get { return (PlayerData)typeof(GameDataManager).GetField("playerData", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null); }
@@ -45,7 +33,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void SkinsScrollByButtonAndSwipeApplyOwnedAndShowCostOfLocked()
         {
-            LaunchWith(0, "0,4");
+            Game.LaunchPlayed(0, owned: "0,4");
             Game.Run("click NextSkin");
             Game.Run("wait 1");
             Assert.Equal(SkinType.Cat, Data.selectedSkin);
@@ -70,7 +58,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void BuyingASkinWithEnoughCoinsUnlocksAppliesAndSavesIt()
         {
-            LaunchWith(150);
+            Game.LaunchPlayed(150);
             Game.Run("click NextSkin");
             Game.Run("click BuySkin");
             Game.Run("wait 3");
@@ -85,7 +73,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void BuyingASkinWithTooFewCoinsChangesNothingAndOpensTheStore()
         {
-            LaunchWith(99);
+            Game.LaunchPlayed(99);
             Game.Run("click NextSkin");
             Game.Run("click BuySkin");
             Game.Run("wait 2");
@@ -99,7 +87,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void ALockedSkinPreviewsItsThemeWithoutBeingApplied()
         {
-            LaunchWith(0);
+            Game.LaunchPlayed(0);
             var themes = UnityEngine.Object.FindObjectOfType<ThemesPool>();
             Assert.True(themes.IsCurrentTheme(StageType.Sands));
 
@@ -113,7 +101,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void StoreOpensFromTheCoinCounterWithGainsAndPricesAndAPaidPackAddsItsCoins()
         {
-            LaunchWith(0);
+            Game.LaunchPlayed(0);
             Game.Run("click CoinsCounter");
             Game.Run("wait 1");
             Assert.Equal(GuiState.Store, Game.State);
@@ -131,7 +119,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void UnpaidPackAddsNothingAndOnlyAWatchedVideoAddsAndSavesItsCoins()
         {
-            LaunchWith(10);
+            Game.LaunchPlayed(10);
             Game.Run("click Store");
             Game.Run("wait 1");
 
@@ -153,7 +141,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void ADuePrizeComesFirstPaysAndSetsTheNextTimeAndYesSchedulesTheReminder()
         {
-            LaunchWith(0, prizeDate: DateTime.Now.AddHours(-25).ToString("G"));
+            Game.LaunchPlayed(0, prizeDate: DateTime.Now.AddHours(-25).ToString("G"));
             Assert.Equal(GuiState.DailyPrize, Game.State);
 
             Game.Run("click OpenPrize");
@@ -181,7 +169,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void AnEarlyPrizeIsNotOfferedUntilTheTimerReachesZero()
         {
-            LaunchWith(0, prizeDate: DateTime.Now.AddHours(-23).ToString("G"));
+            Game.LaunchPlayed(0, prizeDate: DateTime.Now.AddHours(-23).ToString("G"));
             Assert.Equal(GuiState.StartMenu, Game.State);
             Assert.StartsWith("00:59:", Label("GiftTimerValue"));
 
@@ -194,7 +182,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void ARunBeforeTheFirstPrizeEndsOnThePrizeScreenAndNoDoesNotAskForReminders()
         {
-            LaunchWith(0, firstPrize: 0);
+            Game.LaunchPlayed(0, firstPrize: 0);
             Assert.Equal(GuiState.StartMenu, Game.State);
             Game.Run("click Play");
             Game.Run("wait 40");
@@ -216,7 +204,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void TheCollectionShowsOwnedSkinsAndSharingWritesThePictureAndPaysTheBonus()
         {
-            LaunchWith(0, "0,4");
+            Game.LaunchPlayed(0, owned: "0,4");
             string picture = Path.Combine(Application.persistentDataPath, "Collection.png");
             File.Delete(picture);
             Game.Run("click ShareProgress");
@@ -239,7 +227,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void TheShareBonusIsPaidOncePerItsInterval()
         {
-            LaunchWith(0);
+            Game.LaunchPlayed(0);
             Game.Run("click ShareProgress");
             Game.Run("wait 1");
             Game.Run("click ShareCollection");

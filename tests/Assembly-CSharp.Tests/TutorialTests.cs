@@ -100,18 +100,6 @@ namespace Assets.Scripts.Tests
             get { return Game.Field<TMP_Text>(Mover, "distancePassedLabel").transform.parent.gameObject; }
         }
 
-        /// <summary>A save whose tutorial is played, holding a distance record.</summary>
-        private static void LaunchWithRecord(float record)
-        {
-            Game.Launch(() =>
-            {
-                PlayerPrefs.SetInt(GameController.TutorialPlayedKey, 1);
-                PlayerPrefs.SetInt("FirstPrizeReceived", 1);
-                PlayerPrefs.SetString("PlayerData", "{\"selectedSkin\":0,\"unlockedSkins\":[0],\"distanceRecord\":" + record +
-                    ",\"LastPrizeOpenedDate\":\"" + DateTime.Now.ToString("G") + "\"}");
-            }, 2);
-        }
-
         [Fact]
         public void TutorialRunCompletesSixStepsInOrderAndSetsThePlayedFlag()
         {
@@ -183,7 +171,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void ReplayLeftEarlyIsCanceledByTheNextPlay()
         {
-            LaunchWithRecord(30);
+            Game.LaunchPlayed(record: 30, seed: 2);
             Do("click StartTutorial");
             Do("wait 3");
             Assert.Contains("tutorial: step 1 of 6", Do("show"));
@@ -201,7 +189,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void AfterTheReplayedTutorialTheRecordMarkStandsWhereTheRecordIsReached()
         {
-            LaunchWithRecord(30);
+            Game.LaunchPlayed(record: 30, seed: 2);
             Do("click StartTutorial");
             Assert.Equal(StepOrder, PlayTutorial());
 
