@@ -120,6 +120,17 @@ namespace Assets.Scripts.Tests
             return Commands.Run(command);
         }
 
+        /// <summary>What the game and the stand-ins print while action runs.</summary>
+        public static string Printed(Action action)
+        {
+            TextWriter console = Console.Out;
+            var text = new StringWriter();
+            Console.SetOut(text);
+            action();
+            Console.SetOut(console);
+            return text.ToString();
+        }
+
         public static GuiState State
         {
             get { return Singleton<GuiController>.Instance.GetCurrentState(); }

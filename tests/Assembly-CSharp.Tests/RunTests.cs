@@ -208,6 +208,35 @@ namespace Assets.Scripts.Tests
         }
 
         [Fact]
+        public void ObstaclesLeftAheadByALeftRunDoNotFireInTheNextRun()
+        {
+            Play(7);
+            PlayerTrigger wall = null;
+            Steer(60, () => (wall = PlayerMapLinker.wallPlayerPositionListeners.FirstOrDefault(w =>
+                w.transform.position.z > 1.2f && w.transform.position.z < 2.8f && Math.Abs(Mathf.RoundToInt(w.transform.position.x) - Lane) >= 2)) != null);
+            int lane = Mathf.RoundToInt(wall.transform.position.x);
+            Game.Run("click Pause");
+            Game.Run("click Home");
+            Game.Run("wait 2");
+
+            Game.Run("click Play");
+            Commands.Wait(1.5f);
+            Assert.False(wall.gameObject.activeInHierarchy);
+            // Invincible, the tower meets walls up to 2 units ahead.
+            Singleton<PlayerTowerController>.Instance.OnEnableInvincibility(true);
+            string printed = Game.Printed(() =>
+            {
+                Game.Run("drag GameplayInput " + 120 * (lane - Lane));
+                Commands.Wait(0.5f);
+            });
+
+            Assert.Equal(lane, Lane);
+            Assert.DoesNotContain("Exception", printed);
+            Assert.DoesNotContain(PlayerMapLinker.wallPlayerPositionListeners, w => !w.gameObject.activeInHierarchy);
+            Assert.DoesNotContain(PlayerMapLinker.playerPositionListeners, l => !l.GetTransform().gameObject.activeInHierarchy);
+        }
+
+        [Fact]
         public void ReleaseAfterAQuickDragCarriesOnToTheNextLaneEitherWay()
         {
             Play(1);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using Assets.Scripts.Core;
 using Assets.Scripts.Level;
 using Assets.Scripts.Player;
@@ -46,16 +45,6 @@ namespace Assets.Scripts.Tests
         private static void Click(string name)
         {
             Assert.Equal("clicked " + name + "\n", Game.Run("click " + name));
-        }
-
-        private static string Printed(Action action)
-        {
-            TextWriter console = Console.Out;
-            var text = new StringWriter();
-            Console.SetOut(text);
-            action();
-            Console.SetOut(console);
-            return text.ToString();
         }
 
         [Fact]
@@ -204,13 +193,9 @@ namespace Assets.Scripts.Tests
             RunToGameover();
             Commands.Wait(5.5f);
             string picture = Path.Combine(Application.persistentDataPath, "Record.png");
-            for (int i = 0; i < 50 && !File.Exists(picture); i++)
-            {
-                Thread.Sleep(20);
-            }
             int coins = GameDataManager.GetCollectedCoinsCount();
 
-            string printed = Printed(() => Click("Share"));
+            string printed = Game.Printed(() => Click("Share"));
             Assert.Contains("[share] text: " + SocialWrapper.GetAppStoreLink() + " | image: " + picture + " (exists)", printed);
             Commands.Wait(1f);
             Click("Share");
@@ -232,7 +217,7 @@ namespace Assets.Scripts.Tests
             Assert.Contains("SignInLabel: EXIT GOOGLE PLAY", Game.Run("show"));
             Assert.Equal(1, PlayerPrefs.GetInt("AutoLoginGPGS"));
 
-            string printed = Printed(() =>
+            string printed = Game.Printed(() =>
             {
                 Click("RemoveAds");
                 Click("RateApp");
@@ -290,7 +275,7 @@ namespace Assets.Scripts.Tests
             Assert.True(Game.Field<GameObject>(Singleton<GameController>.Instance, "cheatButtons").activeSelf);
             Click("Home");
             Commands.Wait(2f);
-            string printed = Printed(() =>
+            string printed = Game.Printed(() =>
             {
                 Click("Leaderboard");
                 Click("Achievements");

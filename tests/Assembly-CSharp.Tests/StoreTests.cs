@@ -152,15 +152,11 @@ namespace Assets.Scripts.Tests
             Assert.True((DateTime.Now - DateTime.Parse(Data.LastPrizeOpenedDate)).TotalMinutes < 1);
             Assert.InRange((GiftNotification.nextGiftTime - DateTime.Now).TotalHours, 23.9, 24);
 
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            Game.Run("click Yes");
-            Console.SetOut(console);
+            string printed = Game.Printed(() => Game.Run("click Yes"));
             Game.Run("wait 2");
 
-            Assert.Contains("scheduled in 863", output.ToString());
-            Assert.Contains("every 86400 s", output.ToString());
+            Assert.Contains("scheduled in 863", printed);
+            Assert.Contains("every 86400 s", printed);
             Assert.Equal(1, PlayerPrefs.GetInt(DailyPrize.NotifyAboutDailyPrize));
             Assert.Equal(GuiState.StartMenu, Game.State);
             Assert.StartsWith("23:59:", Label("GiftTimerValue"));
@@ -217,10 +213,6 @@ namespace Assets.Scripts.Tests
 
             Assert.Equal(20, Data.coinsCollected);
             Assert.Equal("20", Label("CoinsValue"));
-            for (int i = 0; i < 40 && !File.Exists(picture); i++)
-            {
-                System.Threading.Thread.Sleep(50);
-            }
             Assert.True(File.Exists(picture));
         }
 

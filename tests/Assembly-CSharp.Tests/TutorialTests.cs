@@ -35,9 +35,10 @@ namespace Assets.Scripts.Tests
         /// <summary>
         /// Plays the tutorial run as a player reading `show` would: three lane changes for the
         /// input step, a tap on each description, steering toward the cell the step needs.
+        /// Stops at the end, or once the step stopAt has shown its description and been tapped.
         /// Returns the steps seen, in order.
         /// </summary>
-        private static List<string> PlayTutorial()
+        private static List<string> PlayTutorial(string stopAt = null)
         {
             var steps = new List<string>();
             Do("wait 3");
@@ -62,32 +63,51 @@ namespace Assets.Scripts.Tests
                 if (show.Contains("(paused)") && show.Contains("TutorialDescription,"))
                 {
                     Do("click TutorialDescription");
+                    if (name == stopAt)
+                    {
+                        break;
+                    }
                     continue;
                 }
-                int lane = int.Parse(Regex.Match(show, @"lane (\d)").Groups[1].Value);
-                int target = -1;
-                if (Targets.TryGetValue(name, out char cell))
-                {
-                    // Rows come farthest first, so the last one found is the nearest ahead.
-                    foreach (Match row in Regex.Matches(show, @"\+(\d+) +\|(.{9})"))
-                    {
-                        int at = row.Groups[2].Value.IndexOf(cell);
-                        if (at >= 0 && int.Parse(row.Groups[1].Value) > 0)
-                        {
-                            target = at;
-                        }
-                    }
-                }
-                if (target >= 0 && target != lane)
-                {
-                    Do("drag GameplayInput " + 120 * (target - lane));
-                }
-                else
-                {
-                    Do("wait 0.25");
-                }
+                Targets.TryGetValue(name, out char cell);
+                SteerToward(show, cell);
             }
             return steps;
+        }
+
+        /// <summary>
+        /// Changes lane toward the nearest cell ahead shown as cell, or waits a quarter second
+        /// when there is none or the tower is in its lane.
+        /// </summary>
+        private static void SteerToward(string show, char cell)
+        {
+            int lane = int.Parse(Regex.Match(show, @"lane (\d)").Groups[1].Value);
+            int target = -1;
+            // Rows come farthest first, so the last one found is the nearest ahead.
+            foreach (Match row in Regex.Matches(show, @"\+(\d+) +\|(.{9})"))
+            {
+                int at = row.Groups[2].Value.IndexOf(cell);
+                if (at >= 0 && int.Parse(row.Groups[1].Value) > 0)
+                {
+                    target = at;
+                }
+            }
+            if (target >= 0 && target != lane)
+            {
+                Do("drag GameplayInput " + 120 * (target - lane));
+            }
+            else
+            {
+                Do("wait 0.25");
+            }
+        }
+
+        /// <summary>Leaves the run as a player does: Pause, then Home, and the way back to the menu.</summary>
+        private static void LeaveRun()
+        {
+            Do("click Pause");
+            Do("click Home");
+            Do("wait 2");
         }
 
         private static LevelMover Mover
@@ -111,9 +131,7 @@ namespace Assets.Scripts.Tests
             Assert.True(DistanceCounter.activeInHierarchy);
             Assert.InRange(Mover.GetPassedDistance(), 0f, 1f);
 
-            Do("click Pause");
-            Do("click Home");
-            Do("wait 2");
+            LeaveRun();
             Do("click Play");
             Do("wait 3");
             Assert.Contains("tutorial: not running, played 1", Do("show"));
@@ -156,9 +174,7 @@ namespace Assets.Scripts.Tests
             Do("drag GameplayInput 120");
             Do("drag GameplayInput -120");
             Do("drag GameplayInput 120");
-            Do("click Pause");
-            Do("click Home");
-            Do("wait 2");
+            LeaveRun();
             Assert.Equal(GuiState.StartMenu, Game.State);
             Assert.Equal(0, PlayerPrefs.GetInt(GameController.TutorialPlayedKey));
 
@@ -175,15 +191,40 @@ namespace Assets.Scripts.Tests
             Do("click StartTutorial");
             Do("wait 3");
             Assert.Contains("tutorial: step 1 of 6", Do("show"));
-            Do("click Pause");
-            Do("click Home");
-            Do("wait 2");
+            LeaveRun();
 
             Do("click Play");
             Do("wait 3");
             Assert.Contains("tutorial: not running, played 1", Do("show"));
             Assert.True(DistanceCounter.activeInHierarchy);
             Assert.Equal(30f / LevelMover.DistanceModifier, Game.Field<Transform>(Mover, "previousRecordMark").localPosition.z);
+        }
+
+        [Fact]
+        public void StepLeftAtItsDescriptionDoesNotEndTheTutorialInTheNextRun()
+        {
+            Game.LaunchPlayed(seed: 2);
+            Do("click StartTutorial");
+            Assert.Equal("GhostBonusTutorial", PlayTutorial("GhostBonusTutorial").Last());
+            LeaveRun();
+
+            Do("click Play");
+            Do("wait 3");
+            Assert.Contains("tutorial: not running", Do("show"));
+            // Cleared once the run is on, so that a tutorial completed by mistake would show.
+            PlayerPrefs.SetInt(GameController.TutorialPlayedKey, 0);
+            int ghosts = 0;
+            EventsManager.OnGhostCollected += ghost => ghosts++;
+            float before = 0f;
+            for (int i = 0; i < 600 && ghosts == 0 && GameController.move; i++)
+            {
+                before = Mover.GetPassedDistance();
+                SteerToward(Do("show"), 'G');
+            }
+
+            Assert.Equal(1, ghosts);
+            Assert.True(Mover.GetPassedDistance() >= before);
+            Assert.Equal(0, PlayerPrefs.GetInt(GameController.TutorialPlayedKey));
         }
 
         [Fact]

@@ -272,8 +272,8 @@ namespace Assets.Scripts.Core
 
 				var playerPositionListenerTransform = playerPositionListener.GetTransform();
 
-				if (playerPositionListenerTransform.position.z < 0f) {
-					//this listener will never be triggered cause it's < z of player
+				if (playerPositionListenerTransform.position.z < 0f || !playerPositionListenerTransform.gameObject.activeInHierarchy) {
+					//this listener will never be triggered cause it's < z of player or recycled
 					playerPositionListeners.RemoveAt(i);
 					continue;
 				}
@@ -295,8 +295,8 @@ namespace Assets.Scripts.Core
 				var playerPositionListener = wallPlayerPositionListeners[i];
 				var playerPositionListenerTransform = playerPositionListener.GetTransform();
 
-				if (playerPositionListenerTransform.position.z < 0f) {
-					//this listener will never be triggered cause it's < z of player
+				if (playerPositionListenerTransform.position.z < 0f || !playerPositionListenerTransform.gameObject.activeInHierarchy) {
+					//this listener will never be triggered cause it's < z of player or recycled
 					wallPlayerPositionListeners.RemoveAt(i);
 					continue;
 				}

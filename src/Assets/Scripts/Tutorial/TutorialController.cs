@@ -121,6 +121,7 @@ namespace Assets.Scripts.Tutorial
                 // canceled.
                 if (currentTutorialIndex != tutorialsCount)
                 {
+                    currentTutorial.ResetValues();
                     Singleton<LevelMover>.Instance.TutorialCanceled();
                 }
             }
