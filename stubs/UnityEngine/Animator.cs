@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Animator, RuntimeAnimatorController and Avatar: remembers the state played and sends host-given state events.
+// Stand-in for UnityEngine's Animator, RuntimeAnimatorController and Avatar: sends host-given state events.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -17,11 +17,10 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Animates nothing. Play remembers the state (CurrentState). A state may carry events that
-    /// the host gave it with AddStateEvent: after that much scaled time at the animator's speed,
-    /// the method is called on the object's MonoBehaviours, as a clip's animation event would be.
-    /// Playing another state drops the pending events; an inactive object's pending events are
-    /// dropped; a disabled animator's wait.
+    /// Animates nothing. A state may carry events that the host gave it with AddStateEvent: after
+    /// that much scaled time at the animator's speed, the method is called on the object's
+    /// MonoBehaviours, as a clip's animation event would be. Playing another state drops the
+    /// pending events; an inactive object's pending events are dropped; a disabled animator's wait.
     /// </summary>
     public class Animator : Behaviour
     {
@@ -50,15 +49,6 @@ namespace UnityEngine
         [field: SerializeField] public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         [field: SerializeField] public Avatar avatar { get; set; }
         [field: SerializeField] public float speed { get; set; } = 1f;
-
-        /// <summary>Name of the state last played (null before any Play).</summary>
-        public string CurrentState { get; private set; }
-
-        /// <summary>Hash of the state last played (0 before any Play).</summary>
-        public int CurrentStateHash { get; private set; }
-
-        /// <summary>Normalised time passed to the last Play.</summary>
-        public float CurrentNormalizedTime { get; private set; }
 
         /// <summary>A stable hash of a state name; Play(hash) knows the name again.</summary>
         public static int StringToHash(string name)
@@ -100,9 +90,6 @@ namespace UnityEngine
             {
                 hashNames.TryGetValue(stateNameHash, out name);
             }
-            CurrentState = name;
-            CurrentStateHash = stateNameHash;
-            CurrentNormalizedTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
 
             pending.RemoveAll(p => ReferenceEquals(p.animator, this));
             if (m_StateEvents == null || name == null)

@@ -4,8 +4,8 @@ using System;
 namespace UnityEngine
 {
     /// <summary>
-    /// Emits nothing. Play/Stop set isPlaying; settings are stored. Modules are structs that
-    /// write through to their system, as in Unity.
+    /// Emits nothing; settings are stored. Modules are structs that write through to their system,
+    /// as in Unity.
     /// </summary>
     public class ParticleSystem : Component
     {
@@ -66,31 +66,21 @@ namespace UnityEngine
         /// <summary>Speed of new particles (the constant of the start-speed curve).</summary>
         public float startSpeed { get => m_StartSpeed.constant; set => m_StartSpeed = value; }
 
-        /// <summary>True from Play until Stop.</summary>
-        public bool isPlaying { get; private set; }
-
-        /// <summary>Number of particles Emit was asked for since the last Clear.</summary>
-        public int particleCount { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
 
         public void Clear()
         {
-            particleCount = 0;
         }
 
-        /// <summary>Counts the particles; nothing is simulated.</summary>
+        /// <summary>Does nothing (nothing is simulated).</summary>
         public void Emit(int count)
         {
-            particleCount += count;
         }
 
         /// <summary>Does nothing.</summary>

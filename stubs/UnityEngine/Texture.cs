@@ -5,7 +5,7 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-    /// <summary>Pixel formats (stored only).</summary>
+    /// <summary>Pixel formats (ignored).</summary>
     public enum TextureFormat
     {
         RGB24 = 3,
@@ -47,10 +47,7 @@ namespace UnityEngine
         {
             m_Width = width;
             m_Height = height;
-            format = textureFormat;
         }
-
-        public TextureFormat format { get; private set; }
 
         /// <summary>Does nothing (there are no pixels to read).</summary>
         public void ReadPixels(Rect source, int destX, int destY)

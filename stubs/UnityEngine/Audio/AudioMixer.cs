@@ -12,10 +12,10 @@ namespace UnityEngine.Audio
         /// <summary>A mixer with a "Master" group and one group per given name (host side).</summary>
         public AudioMixer(params string[] groupNames)
         {
-            groups.Add(new AudioMixerGroup(this, "Master"));
+            groups.Add(new AudioMixerGroup("Master"));
             foreach (string groupName in groupNames)
             {
-                groups.Add(new AudioMixerGroup(this, groupName));
+                groups.Add(new AudioMixerGroup(groupName));
             }
         }
 
@@ -33,12 +33,9 @@ namespace UnityEngine.Audio
     /// <summary>A group of a mixer.</summary>
     public class AudioMixerGroup : Object
     {
-        public AudioMixerGroup(AudioMixer mixer, string name)
+        public AudioMixerGroup(string name)
         {
-            audioMixer = mixer;
             this.name = name;
         }
-
-        public AudioMixer audioMixer { get; }
     }
 }

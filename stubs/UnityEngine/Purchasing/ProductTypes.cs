@@ -10,18 +10,15 @@ namespace UnityEngine.Purchasing
         NonConsumable,
     }
 
-    /// <summary>A product's id and type.</summary>
+    /// <summary>A product's id.</summary>
     public class ProductDefinition
     {
-        public ProductDefinition(string id, ProductType type)
+        public ProductDefinition(string id)
         {
             this.id = id;
-            this.type = type;
         }
 
         public string id { get; private set; }
-
-        public ProductType type { get; private set; }
     }
 
     /// <summary>What the store says of a product: here only a placeholder price.</summary>

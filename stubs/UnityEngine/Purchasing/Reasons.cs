@@ -1,4 +1,4 @@
-// Stand-in for Unity IAP's outcome enums: PurchaseProcessingResult, PurchaseFailureReason and InitializationFailureReason.
+// Stand-in for Unity IAP's outcome enums: PurchaseProcessingResult and PurchaseFailureReason.
 namespace UnityEngine.Purchasing
 {
     /// <summary>Whether the game has finished handling a purchase.</summary>
@@ -11,10 +11,5 @@ namespace UnityEngine.Purchasing
     public enum PurchaseFailureReason
     {
         PaymentDeclined,
-    }
-
-    /// <summary>Why initialising failed.</summary>
-    public enum InitializationFailureReason
-    {
     }
 }

@@ -118,11 +118,6 @@ namespace Assets.Scripts.Tools
             }
         }
 
-        public void OnInitializeFailed(InitializationFailureReason error)
-        {
-            Debug.Log("IAP: initialization failed: " + error);
-        }
-
         /// <summary>
         /// A bought or restored product. The no-ads product stores the ads-disabled flag and hides
         /// its button.
