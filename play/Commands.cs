@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using Assets.Scripts.Core;
@@ -118,11 +117,11 @@ public static class Commands
         }
 
         Vector2 at = ScreenPoint(target);
-        PointerEventData down = NewEvent(at, Vector2.zero, at);
+        PointerEventData down = NewEvent(at, Vector2.zero);
         Send<IPointerDownHandler>(target, h => h.OnPointerDown(down));
         Frames(1);
 
-        PointerEventData up = NewEvent(at, Vector2.zero, at);
+        PointerEventData up = NewEvent(at, Vector2.zero);
         Send<IPointerUpHandler>(target, h => h.OnPointerUp(up));
         Frames(1);
         return "clicked " + name + "\n";
@@ -140,21 +139,20 @@ public static class Commands
             return problem;
         }
 
-        Vector2 start = ScreenPoint(target);
-        Vector2 position = start;
-        Send<IPointerDownHandler>(target, h => h.OnPointerDown(NewEvent(position, Vector2.zero, start)));
+        Vector2 position = ScreenPoint(target);
+        Send<IPointerDownHandler>(target, h => h.OnPointerDown(NewEvent(position, Vector2.zero)));
         Frames(1);
 
         Vector2 step = new Vector2(dx / DragSteps, 0f);
         for (int i = 0; i < DragSteps; i++)
         {
             position += step;
-            PointerEventData move = NewEvent(position, step, start);
+            PointerEventData move = NewEvent(position, step);
             Send<IDragHandler>(target, h => h.OnDrag(move));
             Frames(1);
         }
 
-        PointerEventData up = NewEvent(position, step, start);
+        PointerEventData up = NewEvent(position, step);
         Send<IPointerUpHandler>(target, h => h.OnPointerUp(up));
         Frames(1);
         return "dragged " + name + " by " + dx.ToString("0.#", CultureInfo.InvariantCulture) + " px\n";
@@ -244,10 +242,10 @@ public static class Commands
     {
         int played = PlayerPrefs.GetInt(GameController.TutorialPlayedKey);
         TutorialController tutorial = UnityEngine.Object.FindObjectOfType<TutorialController>();
-        if (tutorial != null && Get<bool>(tutorial, "subscridedToGameEvents"))
+        if (tutorial != null && Fields.Get<bool>(tutorial, "subscridedToGameEvents"))
         {
-            int index = Get<int>(tutorial, "currentTutorialIndex");
-            ITutorialStep[] steps = Get<ITutorialStep[]>(tutorial, "tutorialSteps");
+            int index = Fields.Get<int>(tutorial, "currentTutorialIndex");
+            ITutorialStep[] steps = Fields.Get<ITutorialStep[]>(tutorial, "tutorialSteps");
             string stepName = index < steps.Length ? steps[index].GetType().Name : "done";
             s.Append("tutorial: step ").Append(index + 1).Append(" of ").Append(steps.Length).Append(" (").Append(stepName).Append("), played ").Append(played).Append('\n');
         }
@@ -257,23 +255,29 @@ public static class Commands
         }
     }
 
+    /// <summary>The profile GameDataManager holds, as loaded and saved.</summary>
+    public static PlayerData SavedPlayerData()
+    {
+        return (PlayerData)Fields.Find(typeof(GameDataManager), "playerData").GetValue(null);
+    }
+
     /// <summary>The profile's coins, owned and selected skins, and the skin the carousel shows.</summary>
     private static void AppendSkins(StringBuilder s)
     {
-        PlayerData data = (PlayerData)typeof(GameDataManager).GetField("playerData", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        PlayerData data = SavedPlayerData();
         if (data == null)
         {
             return;
         }
         s.Append("skins: selected ").Append(data.selectedSkin).Append(", owned ").Append(string.Join(" ", data.unlockedSkins));
         SkinScroller scroller = UnityEngine.Object.FindObjectOfType<SkinScroller>();
-        SkinElement shown = scroller == null ? null : Get<SkinElement>(scroller, "currentSkinElement");
+        SkinElement shown = scroller == null ? null : Fields.Get<SkinElement>(scroller, "currentSkinElement");
         if (shown != null)
         {
             s.Append(", shown ").Append(shown.skinType).Append(shown.locked ? " (locked)" : string.Empty);
         }
         s.Append(", coins ").Append(data.coinsCollected);
-        s.Append(", theme ").Append(Get<StageType>(UnityEngine.Object.FindObjectOfType<ThemesPool>(), "currentTheme")).Append('\n');
+        s.Append(", theme ").Append(Fields.Get<StageType>(UnityEngine.Object.FindObjectOfType<ThemesPool>(), "currentTheme")).Append('\n');
     }
 
     /// <summary>Distance, tower height, lane, speed, and the rows ahead from the player map linker's chunk.</summary>
@@ -286,7 +290,7 @@ public static class Commands
             return;
         }
 
-        int lane = Get<int>(linker, "playerX");
+        int lane = Fields.Get<int>(linker, "playerX");
         s.Append("run: distance ").Append(Mathf.RoundToInt(mover.GetPassedDistance()));
         s.Append(", tower ").Append(PlayerTowerController.GetCubesCount());
         s.Append(", lane ").Append(lane);
@@ -295,7 +299,7 @@ public static class Commands
         s.Append(", time scale ").Append(Time.timeScale.ToString("0.00", CultureInfo.InvariantCulture));
         s.Append(GameController.move ? string.Empty : ", stopped").Append('\n');
 
-        ChunkMap current = Get<ChunkMap>(linker, "currentChunkMap");
+        ChunkMap current = Fields.Get<ChunkMap>(linker, "currentChunkMap");
         if (current == null)
         {
             s.Append("rows ahead: no chunk yet\n");
@@ -308,8 +312,8 @@ public static class Commands
             s.Append(Legend);
         }
 
-        List<string> rows = TrackRows(current, Get<ChunkMap[]>(linker, "chunkMaps"));
-        int first = Get<int>(linker, "playerZ") - Get<int>(linker, "passedChunksDepth");
+        List<string> rows = TrackRows(current, Fields.Get<ChunkMap[]>(linker, "chunkMaps"));
+        int first = Fields.Get<int>(linker, "playerZ") - Fields.Get<int>(linker, "passedChunksDepth");
         s.Append("rows ahead:\n");
         for (int k = RowsShown - 1; k >= 0; k--)
         {
@@ -377,7 +381,7 @@ public static class Commands
             case CellType.Pit:
             {
                 PitObstacleController pit = go != null ? go.GetComponent<PitObstacleController>() : null;
-                return pit != null && Get<bool>(pit, "buried") ? '=' : 'O';
+                return pit != null && Fields.Get<bool>(pit, "buried") ? '=' : 'O';
             }
             case CellType.Coin:
                 return taken ? '.' : '$';
@@ -459,7 +463,7 @@ public static class Commands
             return null;
         }
 
-        Image fade = Get<Image>(gui, "transitionFade");
+        Image fade = Fields.Get<Image>(gui, "transitionFade");
         if (fade != null && fade.gameObject.activeInHierarchy && fade.enabled && fade.raycastTarget)
         {
             return "the screen is fading (the fade image takes the taps)";
@@ -529,9 +533,9 @@ public static class Commands
         }
     }
 
-    private static PointerEventData NewEvent(Vector2 position, Vector2 delta, Vector2 pressPosition)
+    private static PointerEventData NewEvent(Vector2 position, Vector2 delta)
     {
-        return new PointerEventData(EventSystem.current) { position = position, delta = delta, pressPosition = pressPosition };
+        return new PointerEventData(EventSystem.current) { position = position, delta = delta };
     }
 
     /// <summary>Where the finger goes down: the object's position, taken as screen pixels.</summary>
@@ -544,20 +548,5 @@ public static class Commands
     private static bool TryNumber(string text, out float value)
     {
         return float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
-    }
-
-    /// <summary>Reads an instance field by name (public or private, base types too): the start only looks, it changes nothing.</summary>
-    private static T Get<T>(object target, string field)
-    {
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(field, flags);
-            if (info != null)
-            {
-                return (T)info.GetValue(info.IsStatic ? null : target);
-            }
-        }
-        throw new MissingFieldException(target.GetType().FullName, field);
     }
 }

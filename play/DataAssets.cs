@@ -40,8 +40,6 @@ public static class DataAssets
     public static ProgressDataContainer Progress;
     /// <summary>The "Master" mixer; registered as Resources "Master".</summary>
     public static AudioMixer Master;
-    /// <summary>The mixer's "OtherEffects" group.</summary>
-    public static AudioMixerGroup OtherEffects;
 
     /// <summary>Transition step prefabs held by Transitions, in its order.</summary>
     public static GameObject[] TransitionPrefabs;
@@ -131,23 +129,6 @@ public static class DataAssets
     private static AudioClip BlankClip(string name)
     {
         return Keep(new AudioClip(name));
-    }
-
-    private static GameObject Child(GameObject parent, string name, Vector3 localPosition)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        child.transform.localPosition = localPosition;
-        return child;
-    }
-
-    private static MeshRenderer AddMesh(GameObject go, Mesh mesh, Material material)
-    {
-        MeshFilter filter = go.AddComponent<MeshFilter>();
-        filter.sharedMesh = mesh;
-        MeshRenderer renderer = go.AddComponent<MeshRenderer>();
-        renderer.sharedMaterial = material;
-        return renderer;
     }
 
     private static GameObject Prefab(GameObject root)
@@ -278,12 +259,12 @@ public static class DataAssets
         root.AddComponent<Animator>();
         root.AddComponent<CubeMeshHelper>();
 
-        GameObject mesh = Child(root, "Mesh", Vector3.zero);
+        GameObject mesh = Make.Obj("Mesh", root.transform);
         SkinnedMeshRenderer renderer = mesh.AddComponent<SkinnedMeshRenderer>();
         renderer.sharedMesh = BlankMesh(name);
         renderer.sharedMaterial = PlayerMaterial;
 
-        GameObject detector = Child(root, "Detector", Vector3.zero);
+        GameObject detector = Make.Obj("Detector", root.transform);
         CubeObstacle cubeObstacle = detector.AddComponent<CubeObstacle>();
         Fields.Set(cubeObstacle, "ghost", false);
 
@@ -317,9 +298,9 @@ public static class DataAssets
             {
                 for (int x = 0; x < 9; x++)
                 {
-                    GameObject cube = Child(root, "Cube_" + x + "_" + z, new Vector3(x, 0, z));
+                    GameObject cube = Make.Obj("Cube_" + x + "_" + z, root.transform, new Vector3(x, 0, z));
                     Mesh mesh = x == 8 ? (z == 0 ? frontRight : right) : (z == 0 ? front : inner);
-                    AddMesh(cube, mesh, GroundMaterial);
+                    Make.Renderer(cube, mesh, GroundMaterial);
                     if (z == 0)
                     {
                         cube.AddComponent<PlayerTrigger>();
@@ -340,12 +321,12 @@ public static class DataAssets
 
         GameObject floor = new GameObject("TransitionFloor");
         floor.AddComponent<TransitionMeshesCache>();
-        AddMesh(Child(floor, "Cube", Vector3.zero), front, GroundMaterial);
+        Make.Renderer(Make.Obj("Cube", floor.transform), front, GroundMaterial);
         TransitionFloorPrefab = Prefab(floor);
 
         GameObject ladder = new GameObject("Ladder");
         LadderObstacle ladderObstacle = ladder.AddComponent<LadderObstacle>();
-        MeshRenderer ladderRenderer = AddMesh(Child(ladder, "LadderMesh", Vector3.zero), BlankMesh("Ladder"), GroundMaterial);
+        MeshRenderer ladderRenderer = Make.Renderer(Make.Obj("LadderMesh", ladder.transform), BlankMesh("Ladder"), GroundMaterial);
         Fields.Set(ladderObstacle, "meshRenderer", ladderRenderer);
         LadderPrefab = Prefab(ladder);
 
@@ -407,6 +388,5 @@ public static class DataAssets
     private static void MakeMixer()
     {
         Master = Keep(new AudioMixer("OtherEffects") { name = "Master" });
-        OtherEffects = Master.FindMatchingGroups("OtherEffects")[0];
     }
 }

@@ -1,23 +1,34 @@
-// Sets serialized fields by name, as Unity's scene and asset loader does.
+// Sets serialized fields by name, as Unity's scene and asset loader does, and reads them for `show`.
 using System;
 using System.Reflection;
 
-/// <summary>Sets a field by name on an object, looking through its base types.</summary>
-internal static class Fields
+/// <summary>Finds, sets and reads a field by name on an object, looking through its base types.</summary>
+public static class Fields
 {
-    /// <summary>Sets the instance field <paramref name="field"/> of target (public or not) to value; throws when there is none.</summary>
-    public static void Set(object target, string field, object value)
+    /// <summary>The field of that name on type or a base type (public or not, instance or static); throws when there is none.</summary>
+    public static FieldInfo Find(Type type, string field)
     {
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        for (Type t = type; t != null; t = t.BaseType)
         {
-            FieldInfo info = type.GetField(field, flags);
+            FieldInfo info = t.GetField(field, flags);
             if (info != null)
             {
-                info.SetValue(target, value);
-                return;
+                return info;
             }
         }
-        throw new MissingFieldException(target.GetType().FullName, field);
+        throw new MissingFieldException(type.FullName, field);
+    }
+
+    /// <summary>Sets the field <paramref name="field"/> of target to value.</summary>
+    public static void Set(object target, string field, object value)
+    {
+        Find(target.GetType(), field).SetValue(target, value);
+    }
+
+    /// <summary>Reads the field <paramref name="field"/> of target.</summary>
+    public static T Get<T>(object target, string field)
+    {
+        return (T)Find(target.GetType(), field).GetValue(target);
     }
 }

@@ -147,7 +147,13 @@ internal static class Make
     /// <summary>A MeshFilter and MeshRenderer with a blank mesh and the material.</summary>
     public static MeshRenderer Renderer(GameObject go, string meshName, Material material)
     {
-        go.AddComponent<MeshFilter>().sharedMesh = Mesh(meshName);
+        return Renderer(go, Mesh(meshName), material);
+    }
+
+    /// <summary>A MeshFilter with that mesh and a MeshRenderer with that material on go.</summary>
+    public static MeshRenderer Renderer(GameObject go, Mesh mesh, Material material)
+    {
+        go.AddComponent<MeshFilter>().sharedMesh = mesh;
         MeshRenderer renderer = go.AddComponent<MeshRenderer>();
         renderer.sharedMaterial = material;
         return renderer;

@@ -91,11 +91,9 @@ internal static class Prefabs
 
     private static PickableItemEffect MakePickUpEffect()
     {
-        GameObject go = Make.Obj("PickUpEffect", null);
-        PickableItemEffect effect = go.AddComponent<PickableItemEffect>();
-        Make.Particles(go.transform, "Sparks");
-        Make.Particles(go.transform, "Stars");
-        EngineHost.Prefab(go);
+        PickableItemEffect effect = AddPickUpEffect(null);
+        Make.Particles(effect.transform, "Stars");
+        EngineHost.Prefab(effect.gameObject);
         return effect;
     }
 

@@ -52,7 +52,6 @@ public static class Scenes
 /// </summary>
 internal sealed partial class GameScene
 {
-    private Camera mainCamera;
     private GameController gameController;
     private GameDataManager gameDataManager;
     private ThemesPool themesPool;
@@ -62,14 +61,11 @@ internal sealed partial class GameScene
     private AudioSource gameTheme;
     private AudioSource menuTheme;
     private SocialWrapper socialWrapper;
-    private AchievementsMonitor achievementsMonitor;
-    private IAPManager iapManager;
     private ScreenshotHelper screenshotHelper;
     private ShareCollection shareCollection;
     private NativeShare nativeShare;
 
     private LevelMover levelMover;
-    private LevelGenerator levelGenerator;
     private ChunkGenerator chunkGenerator;
     private TutorialController tutorialController;
     private ChunkMap[] chunkMaps;
@@ -93,7 +89,7 @@ internal sealed partial class GameScene
     public void BuildWorld()
     {
         GameObject cameraObject = Make.Obj("Main Camera", null, new Vector3(4, 6, -6));
-        mainCamera = cameraObject.AddComponent<Camera>();
+        cameraObject.AddComponent<Camera>();
         cameraObject.AddComponent<AudioListener>();
         cameraFollow = cameraObject.AddComponent<CameraFollow>();
 
@@ -112,8 +108,8 @@ internal sealed partial class GameScene
 
         GameObject social = Make.Obj("Social", null);
         socialWrapper = social.AddComponent<SocialWrapper>();
-        achievementsMonitor = social.AddComponent<AchievementsMonitor>();
-        iapManager = Make.Obj("IAPManager", null).AddComponent<IAPManager>();
+        social.AddComponent<AchievementsMonitor>();
+        Make.Obj("IAPManager", null).AddComponent<IAPManager>();
         nativeShare = Make.Obj("NativeShare", null).AddComponent<NativeShare>();
 
         GameObject screenshot = Make.Obj("ScreenshotHelper", null);
@@ -163,7 +159,7 @@ internal sealed partial class GameScene
         levelMover = level.AddComponent<LevelMover>();
 
         GameObject generator = Make.Obj("LevelGenerator", level.transform);
-        levelGenerator = generator.AddComponent<LevelGenerator>();
+        generator.AddComponent<LevelGenerator>();
         chunkGenerator = generator.AddComponent<ChunkGenerator>();
         tutorialController = generator.AddComponent<TutorialController>();
 

@@ -8,21 +8,17 @@ using Xunit;
 
 namespace Assets.Scripts.Tests
 {
-    /// <summary>The game's own classes that the build added: saves, the object pool and purchases.</summary>
+    /// <summary>
+    /// Saves (the profile through the game's JsonToPlayerPrefs), and two classes the build added:
+    /// the object pool and purchases.
+    /// </summary>
     public class BuildTests
     {
-        private static PlayerData SavedPlayerData()
-        {
-            return (PlayerData)typeof(GameDataManager)
-                .GetField("playerData", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
-                .GetValue(null);
-        }
-
         [Fact]
         public void PlayerDataSavedThroughPlayerPrefsLoadsBackEqual()
         {
             Game.LaunchPlayed();
-            var data = SavedPlayerData();
+            var data = Commands.SavedPlayerData();
             data.coinsCollected = 42;
             data.distanceRecord = 12.5f;
             data.unlockedSkins.Add(SkinType.Cat);
@@ -32,7 +28,7 @@ namespace Assets.Scripts.Tests
 
             Game.Relaunch();
 
-            var loaded = SavedPlayerData();
+            var loaded = Commands.SavedPlayerData();
             Assert.NotSame(data, loaded);
             Assert.Equal(42, loaded.coinsCollected);
             Assert.Equal(12.5f, loaded.distanceRecord);

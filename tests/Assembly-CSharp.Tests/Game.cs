@@ -19,22 +19,12 @@ namespace Assets.Scripts.Tests
     /// </summary>
     public static class Game
     {
-        private static readonly string SaveFolder = InitSaveFolder();
-
-        /// <summary>
-        /// Makes the runtime set the save folder before the first launch; without a static
-        /// constructor it may run InitSaveFolder only when SaveFolder is read, which nothing does.
-        /// </summary>
+        /// <summary>Sets the save folder, one per test process, before the first launch.</summary>
         static Game()
-        {
-        }
-
-        private static string InitSaveFolder()
         {
             var folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
             Directory.CreateDirectory(folder);
             Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", folder);
-            return folder;
         }
 
         /// <summary>
@@ -111,8 +101,7 @@ namespace Assets.Scripts.Tests
             PlayerTowerController.invincible = false;
             PlayerTowerController.moveUpOnRevive = false;
             PlayerMapLinker.needNewChunkFast = false;
-            typeof(Assets.Scripts.Themes.StageMeshData).GetField("prevMeshWasDifficult",
-                System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+            Fields.Find(typeof(Assets.Scripts.Themes.StageMeshData), "prevMeshWasDifficult").SetValue(null, false);
         }
 
         public static string Run(string command)
@@ -134,22 +123,6 @@ namespace Assets.Scripts.Tests
         public static GuiState State
         {
             get { return Singleton<GuiController>.Instance.GetCurrentState(); }
-        }
-
-        public static T Field<T>(object target, string name)
-        {
-            var type = target.GetType();
-            while (type != null)
-            {
-                var field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static |
-                    System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-                if (field != null)
-                {
-                    return (T)field.GetValue(target);
-                }
-                type = type.BaseType;
-            }
-            throw new MissingFieldException(target.GetType().Name, name);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Assets.Scripts.Tests
             Assert.True(GameController.move);
         }
 
-        private static int Lane => Game.Field<int>(Singleton<PlayerMapLinker>.Instance, "playerX");
+        private static int Lane => Fields.Get<int>(Singleton<PlayerMapLinker>.Instance, "playerX");
 
         private static float Distance => Singleton<LevelMover>.Instance.GetPassedDistance();
 
@@ -101,8 +101,8 @@ namespace Assets.Scripts.Tests
             Assert.True(mover.worldLevelHeight < 0);
             Assert.Equal(StageType.Canyon, ThemesLocator.GetCurrentStageData().stageType);
             var linker = Singleton<PlayerMapLinker>.Instance;
-            float z = Game.Field<ChunkMap>(linker, "currentChunkMap").transform.localPosition.z;
-            Assert.Contains(Game.Field<ChunkMap[]>(linker, "chunkMaps"), c => c.transform.localPosition.z > z);
+            float z = Fields.Get<ChunkMap>(linker, "currentChunkMap").transform.localPosition.z;
+            Assert.Contains(Fields.Get<ChunkMap[]>(linker, "chunkMaps"), c => c.transform.localPosition.z > z);
         }
 
         [Fact]
@@ -244,15 +244,15 @@ namespace Assets.Scripts.Tests
 
             player.MoveHorizontal(-0.05f);
             player.RoundToLine(-24f);
-            Assert.Equal(3f, Game.Field<float>(player, "targetLine"));
+            Assert.Equal(3f, Fields.Get<float>(player, "targetLine"));
 
             player.MoveHorizontal(0.05f);
             player.RoundToLine(24f);
-            Assert.Equal(4f, Game.Field<float>(player, "targetLine"));
+            Assert.Equal(4f, Fields.Get<float>(player, "targetLine"));
 
             player.MoveHorizontal(0.05f);
             player.RoundToLine(-0.05f);
-            Assert.Equal(4f, Game.Field<float>(player, "targetLine"));
+            Assert.Equal(4f, Fields.Get<float>(player, "targetLine"));
         }
 
         [Fact]
@@ -279,7 +279,7 @@ namespace Assets.Scripts.Tests
                 Steer(60, () =>
                 {
                     slowScale = Mathf.Min(slowScale, Time.timeScale);
-                    buried = Math.Max(buried, UnityEngine.Object.FindObjectsOfType<PitObstacleController>().Count(p => Game.Field<bool>(p, "buried")));
+                    buried = Math.Max(buried, UnityEngine.Object.FindObjectsOfType<PitObstacleController>().Count(p => Fields.Get<bool>(p, "buried")));
                     ghosts = Math.Max(ghosts, UnityEngine.Object.FindObjectsOfType<CubeMeshHelper>().Count(h => h.ghost && h.transform.parent != null && h.transform.parent.parent == Singleton<PlayerTowerController>.Instance.transform));
                     return seen.Contains("slow") && buried > 0 && ghosts > 0;
                 });

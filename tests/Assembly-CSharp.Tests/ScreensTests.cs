@@ -104,7 +104,7 @@ namespace Assets.Scripts.Tests
         public void CanReviveOnlyOnceAfterTwentyAndSixtyPercentOfRecord()
         {
             Game.LaunchPlayed(coins: 10, record: 100);
-            var screen = Game.Field<GameoverScreen>(Singleton<GameController>.Instance, "gameoverScreen");
+            var screen = Fields.Get<GameoverScreen>(Singleton<GameController>.Instance, "gameoverScreen");
             Assert.False(screen.CanRevive(19f));
             Assert.False(screen.CanRevive(59f));
             Assert.True(screen.CanRevive(61f));
@@ -265,31 +265,22 @@ namespace Assets.Scripts.Tests
         }
 
         [Fact]
-        public void TestAchievementsModeShowsCheatsAndServiceScreensPrintWhatIsKept()
+        public void TestAchievementsModeShowsTheCheatButtons()
         {
             Game.LaunchPlayed();
             Click("Settings");
             Commands.Wait(1f);
             Click("TestAchievementsMode");
             Assert.True(GameController.testAchievementsMode);
-            Assert.True(Game.Field<GameObject>(Singleton<GameController>.Instance, "cheatButtons").activeSelf);
-            Click("Home");
-            Commands.Wait(2f);
-            string printed = Game.Printed(() =>
-            {
-                Click("Leaderboard");
-                Click("Achievements");
-            });
-            Assert.Contains("[games] leaderboard YOUR_LEADERBOARD_ID:", printed);
-            Assert.Contains("[games] achievements:", printed);
+            Assert.True(Fields.Get<GameObject>(Singleton<GameController>.Instance, "cheatButtons").activeSelf);
         }
 
         [Fact]
-        public void RecordIsReportedAndAchievementsUnlockAtThresholdOnce()
+        public void RecordIsReportedAndAchievementsUnlockAtThresholdOnceAndTheServiceScreensShowThem()
         {
             Game.LaunchPlayed();
-            var kept = Game.Field<Dictionary<string, long>>(PlayGamesPlatform.Instance, "bestScores");
-            var progress = Game.Field<Dictionary<string, double>>(PlayGamesPlatform.Instance, "achievementProgress");
+            var kept = Fields.Get<Dictionary<string, long>>(PlayGamesPlatform.Instance, "bestScores");
+            var progress = Fields.Get<Dictionary<string, double>>(PlayGamesPlatform.Instance, "achievementProgress");
             kept.Clear();
             progress.Clear();
 
@@ -302,6 +293,16 @@ namespace Assets.Scripts.Tests
             Assert.Equal(100, progress["ACHIEVEMENT_ID_FIRST_STACK"]);
             Singleton<AchievementsMonitor>.Instance.NewDistanceRecord(100f);
             Assert.Equal(100, progress["ACHIEVEMENT_ID_HIKER"]);
+            Commands.Wait(5.5f);
+            Click("Home");
+            Commands.Wait(3f);
+            string printed = Game.Printed(() =>
+            {
+                Click("Leaderboard");
+                Click("Achievements");
+            });
+            Assert.Matches(@"\[games\] leaderboard YOUR_LEADERBOARD_ID: .* " + (long)distance + "\n", printed);
+            Assert.Matches(@"\[games\] achievements: .*ACHIEVEMENT_ID_FIRST_STACK=100%", printed);
 
             // The unlock is remembered in the save, so the next launch does not send it again.
             Game.Run("quit");

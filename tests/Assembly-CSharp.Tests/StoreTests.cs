@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Assets.Scripts.Core;
 using Assets.Scripts.Themes;
+using Assets.Scripts.Tools;
 using Assets.Scripts.UI;
 using TabTale.Plugins.PSDK;
 using TMPro;
@@ -17,7 +18,7 @@ namespace Assets.Scripts.Tests
     {
         private static PlayerData Data
         {
-            get { return (PlayerData)typeof(GameDataManager).GetField("playerData", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null); }
+            get { return Commands.SavedPlayerData(); }
         }
 
         private static string Label(string name)
@@ -105,8 +106,11 @@ namespace Assets.Scripts.Tests
             Game.Run("click CoinsCounter");
             Game.Run("wait 1");
             Assert.Equal(GuiState.Store, Game.State);
-            Assert.Equal(new[] { "500", "$0.99", "1500", "5000", "25" },
-                new[] { Label("SmallPackGain"), Label("SmallPackCost"), Label("MediumPackGain"), Label("BigPackGain"), Label("CoinsForVideoGain") });
+            Assert.Equal(new[] { "500", "1500", "5000", "25" },
+                new[] { Label("SmallPackGain"), Label("MediumPackGain"), Label("BigPackGain"), Label("CoinsForVideoGain") });
+            var products = Fields.Get<IStoreController>(Singleton<IAPManager>.Instance, "storeController").products;
+            Assert.Equal(new[] { StoreScreen.PRODUCT_SMALL_COINS, StoreScreen.PRODUCT_MEDIUM_COINS, StoreScreen.PRODUCT_BIG_COINS }.Select(id => products.WithID(id).metadata.localizedPriceString),
+                new[] { Label("SmallPackCost"), Label("MediumPackCost"), Label("BigPackCost") });
 
             UnityPurchasing.TestPayNext = true;
             Game.Run("click MediumPack");

@@ -117,7 +117,7 @@ namespace Assets.Scripts.Tests
 
         private static GameObject DistanceCounter
         {
-            get { return Game.Field<TMP_Text>(Mover, "distancePassedLabel").transform.parent.gameObject; }
+            get { return Fields.Get<TMP_Text>(Mover, "distancePassedLabel").transform.parent.gameObject; }
         }
 
         [Fact]
@@ -197,7 +197,7 @@ namespace Assets.Scripts.Tests
             Do("wait 3");
             Assert.Contains("tutorial: not running, played 1", Do("show"));
             Assert.True(DistanceCounter.activeInHierarchy);
-            Assert.Equal(30f / LevelMover.DistanceModifier, Game.Field<Transform>(Mover, "previousRecordMark").localPosition.z);
+            Assert.Equal(30f / LevelMover.DistanceModifier, Fields.Get<Transform>(Mover, "previousRecordMark").localPosition.z);
         }
 
         [Fact]
@@ -234,7 +234,7 @@ namespace Assets.Scripts.Tests
             Do("click StartTutorial");
             Assert.Equal(StepOrder, PlayTutorial());
 
-            var mark = Game.Field<Transform>(Mover, "previousRecordMark");
+            var mark = Fields.Get<Transform>(Mover, "previousRecordMark");
             Assert.True(mark.gameObject.activeSelf);
             Assert.InRange(mark.position.z - (30f - Mover.GetPassedDistance()) / LevelMover.DistanceModifier, -0.5f, 0.5f);
         }
@@ -246,8 +246,8 @@ namespace Assets.Scripts.Tests
             Do("click Tutorial");
             Do("wait 1");
             var screen = UnityEngine.Object.FindObjectOfType<TutorialScreen>();
-            var dots = Game.Field<Image[]>(screen, "dots");
-            Func<string> header = () => Game.Field<TMP_Text>(screen, "tutorialHeader").text;
+            var dots = Fields.Get<Image[]>(screen, "dots");
+            Func<string> header = () => Fields.Get<TMP_Text>(screen, "tutorialHeader").text;
             Assert.Equal("Move", header());
             Assert.Contains("not active", Do("click PreviousPage"));
 

@@ -45,9 +45,6 @@ namespace UnityEngine.EventSystems
 
         /// <summary>Movement since the last event, in pixels.</summary>
         public Vector2 delta { get; set; }
-
-        /// <summary>Screen position where the pointer went down.</summary>
-        public Vector2 pressPosition { get; set; }
     }
 
     /// <summary>Marks the event handler interfaces.</summary>
