@@ -109,6 +109,14 @@ namespace Assets.Scripts.Tests
             return Commands.Run(command);
         }
 
+        /// <summary>Leaves the run as a player does: Pause, then Home, and the way back to the menu.</summary>
+        public static void LeaveRun()
+        {
+            Run("click Pause");
+            Run("click Home");
+            Run("wait 2");
+        }
+
         /// <summary>What the game and the stand-ins print while action runs.</summary>
         public static string Printed(Action action)
         {

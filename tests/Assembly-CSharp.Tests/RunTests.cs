@@ -215,9 +215,7 @@ namespace Assets.Scripts.Tests
             Steer(60, () => (wall = PlayerMapLinker.wallPlayerPositionListeners.FirstOrDefault(w =>
                 w.transform.position.z > 1.2f && w.transform.position.z < 2.8f && Math.Abs(Mathf.RoundToInt(w.transform.position.x) - Lane) >= 2)) != null);
             int lane = Mathf.RoundToInt(wall.transform.position.x);
-            Game.Run("click Pause");
-            Game.Run("click Home");
-            Game.Run("wait 2");
+            Game.LeaveRun();
 
             Game.Run("click Play");
             Commands.Wait(1.5f);

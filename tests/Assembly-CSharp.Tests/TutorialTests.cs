@@ -102,14 +102,6 @@ namespace Assets.Scripts.Tests
             }
         }
 
-        /// <summary>Leaves the run as a player does: Pause, then Home, and the way back to the menu.</summary>
-        private static void LeaveRun()
-        {
-            Do("click Pause");
-            Do("click Home");
-            Do("wait 2");
-        }
-
         private static LevelMover Mover
         {
             get { return Singleton<LevelMover>.Instance; }
@@ -131,7 +123,7 @@ namespace Assets.Scripts.Tests
             Assert.True(DistanceCounter.activeInHierarchy);
             Assert.InRange(Mover.GetPassedDistance(), 0f, 1f);
 
-            LeaveRun();
+            Game.LeaveRun();
             Do("click Play");
             Do("wait 3");
             Assert.Contains("tutorial: not running, played 1", Do("show"));
@@ -174,7 +166,7 @@ namespace Assets.Scripts.Tests
             Do("drag GameplayInput 120");
             Do("drag GameplayInput -120");
             Do("drag GameplayInput 120");
-            LeaveRun();
+            Game.LeaveRun();
             Assert.Equal(GuiState.StartMenu, Game.State);
             Assert.Equal(0, PlayerPrefs.GetInt(GameController.TutorialPlayedKey));
 
@@ -191,7 +183,7 @@ namespace Assets.Scripts.Tests
             Do("click StartTutorial");
             Do("wait 3");
             Assert.Contains("tutorial: step 1 of 6", Do("show"));
-            LeaveRun();
+            Game.LeaveRun();
 
             Do("click Play");
             Do("wait 3");
@@ -206,7 +198,7 @@ namespace Assets.Scripts.Tests
             Game.LaunchPlayed(seed: 2);
             Do("click StartTutorial");
             Assert.Equal("GhostBonusTutorial", PlayTutorial("GhostBonusTutorial").Last());
-            LeaveRun();
+            Game.LeaveRun();
 
             Do("click Play");
             Do("wait 3");
