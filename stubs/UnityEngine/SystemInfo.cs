@@ -6,6 +6,6 @@ namespace UnityEngine
     {
         public static int systemMemorySize => 4096;
 
-        public static string operatingSystem => "Android OS 13 / API-33";
+        public static string operatingSystem => "Android OS 14 / API-34";
     }
 }

@@ -102,6 +102,11 @@ namespace Assets.Scripts.Tests
             PlayerTowerController.moveUpOnRevive = false;
             PlayerMapLinker.needNewChunkFast = false;
             Fields.Find(typeof(Assets.Scripts.Themes.StageMeshData), "prevMeshWasDifficult").SetValue(null, false);
+            // The data assets' prefabs outlive a launch, but a new process starts with empty pools.
+            foreach (var pool in typeof(ObjectPool).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
+            {
+                pool.FieldType.GetMethod("Clear").Invoke(pool.GetValue(null), null);
+            }
         }
 
         public static string Run(string command)

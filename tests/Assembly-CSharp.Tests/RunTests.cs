@@ -78,6 +78,8 @@ namespace Assets.Scripts.Tests
             Assert.Contains("BestScoreValue: Best 40", show);
             Assert.Contains("CoinsValue: 15", show);
             Assert.Equal("SkinCat", UnityEngine.Object.FindObjectOfType<SkinScroller>().GetSelectedSkin().name);
+            // The stand-in device runs Android 14, so the splash keeps the default quality.
+            Assert.Equal(0, Fields.Find(typeof(QualitySettings), "level").GetValue(null));
         }
 
         [Fact]
@@ -188,6 +190,40 @@ namespace Assets.Scripts.Tests
         }
 
         [Fact]
+        public void AChestInTheNextLaneOnTheRightOpensAsThePlayerPassesIt()
+        {
+            Play(1);
+            var collected = new List<CoinType>();
+            Action<CoinType> onCoin = c => collected.Add(c);
+            EventsManager.OnCoinCollected += onCoin;
+            try
+            {
+                // A chest every chunk, walls that take no cube, and the cubes a chest needs.
+                Singleton<GameController>.Instance.OnEnableTestAchievementsModeClick();
+                Singleton<PlayerTowerController>.Instance.OnEnableInvincibility(true);
+                for (int i = 0; i < 15; i++)
+                {
+                    Singleton<PlayerTowerController>.Instance.OnCubeCollected();
+                }
+                CoinTrigger chest = null;
+                Steer(30, () => (chest = UnityEngine.Object.FindObjectsOfType<CoinTrigger>().FirstOrDefault(c =>
+                    c.coinType == CoinType.Chest && c.transform.position.z > 4f && Mathf.RoundToInt(c.transform.position.x) >= 2)) != null);
+                Game.Run("drag GameplayInput " + 120 * (Mathf.RoundToInt(chest.transform.position.x) - 1 - Lane));
+                for (int f = 0; f < 900 && chest.transform.position.z > -1f && !collected.Contains(CoinType.Chest); f++)
+                {
+                    Commands.Frames(1);
+                }
+            }
+            finally
+            {
+                EventsManager.OnCoinCollected -= onCoin;
+                GameController.testAchievementsMode = false;
+            }
+
+            Assert.Contains(CoinType.Chest, collected);
+        }
+
+        [Fact]
         public void LosingTheLastCubeEndsTheRunAndSavesTheRecord()
         {
             Play(1);
@@ -210,7 +246,7 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void ObstaclesLeftAheadByALeftRunDoNotFireInTheNextRun()
         {
-            Play(7);
+            Play(2);
             PlayerTrigger wall = null;
             Steer(60, () => (wall = PlayerMapLinker.wallPlayerPositionListeners.FirstOrDefault(w =>
                 w.transform.position.z > 1.2f && w.transform.position.z < 2.8f && Math.Abs(Mathf.RoundToInt(w.transform.position.x) - Lane) >= 2)) != null);

@@ -150,17 +150,28 @@ namespace Assets.Scripts.Tests
         }
 
         [Fact]
-        public void RestartFromRecordScreenStartsFreshRun()
+        public void RestartFromRecordScreenStartsAFreshRunWhoseRecordReplacesThePicture()
         {
             Game.LaunchPlayed();
             RunToGameover();
             Commands.Wait(5.5f);
+            var screenshots = UnityEngine.Object.FindObjectOfType<ScreenshotHelper>();
+            var picture = Fields.Get<Texture2D>(screenshots, "currentScreenshot");
+            var gameFrame = Fields.Get<UnityEngine.UI.RawImage>(screenshots, "screenshotImageAtCameraGui").texture;
             Click("Restart");
             Commands.Wait(2f);
 
             Assert.Equal(GuiState.Gameplay, Game.State);
             Assert.Equal(1f, Time.timeScale);
             Assert.InRange(Singleton<LevelMover>.Instance.GetPassedDistance(), 0.5f, 5f);
+
+            // The next record's picture replaces the textures of the last one.
+            Singleton<PlayerTowerController>.Instance.OnEnableInvincibility(true);
+            Commands.Wait(12f);
+            EndRun();
+            Commands.Wait(5.5f);
+            Assert.Equal(GuiState.ShareDistanceRecord, Game.State);
+            Assert.True(picture == null && gameFrame == null);
         }
 
         [Fact]

@@ -152,7 +152,7 @@ namespace Assets.Scripts.Tests
             Game.Run("wait 5");
 
             Assert.Equal(GuiState.AskAboutNotification, Game.State);
-            Assert.Equal(48, Data.coinsCollected);
+            Assert.Equal(50, Data.coinsCollected);
             Assert.True((DateTime.Now - DateTime.Parse(Data.LastPrizeOpenedDate)).TotalMinutes < 1);
             Assert.InRange((GiftNotification.nextGiftTime - DateTime.Now).TotalHours, 23.9, 24);
 
@@ -192,7 +192,7 @@ namespace Assets.Scripts.Tests
 
             Game.Run("click OpenPrize");
             Game.Run("wait 5");
-            Assert.Equal(96, Data.coinsCollected);
+            Assert.Equal(100, Data.coinsCollected);
             Assert.Equal(1, PlayerPrefs.GetInt(DailyPrize.FirstPrizeReceived));
 
             Game.Run("click No");

@@ -177,6 +177,23 @@ namespace Assets.Scripts.Tests
         }
 
         [Fact]
+        public void AStepLeftEarlyDoesNotCountInTheTutorialPlayedAgain()
+        {
+            Game.Launch(seed: 2);
+            Do("click Play");
+            Assert.Equal("WallHitTutorial", PlayTutorial("WallHitTutorial").Last());
+            Game.LeaveRun();
+
+            Do("click Play");
+            Do("wait 3");
+            for (int i = 0; i < 4; i++)
+            {
+                EventsManager.CubeLost();
+            }
+            Assert.Contains("tutorial: step 1 of 6 (InputTutorial)", Do("show"));
+        }
+
+        [Fact]
         public void ReplayLeftEarlyIsCanceledByTheNextPlay()
         {
             Game.LaunchPlayed(record: 30, seed: 2);

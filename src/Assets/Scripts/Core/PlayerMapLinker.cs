@@ -127,6 +127,8 @@ namespace Assets.Scripts.Core
 
 				for (var z = 0; z < maxDistance; z++) {
 					for (var x = 0; x < 9; x++) {
+						if (nextChunkMap.cellMap[x, z].gameObject == null) return false;
+
 						visibleTest.Add(nextChunkMap.cellMap[x, z].gameObject.transform);
 
 						if (nextChunkMap.cellMap[x, z].cellType == cellType) return true;
@@ -210,11 +212,9 @@ namespace Assets.Scripts.Core
 			if (cell.cellType == CellType.Chest) return;
 
 			var xLeft = playerX - 1;
-			// Checks the left neighbour, and the right one only when there is no left cell, that
-			// is at x 0.
+			// Checks the left neighbour and then the right one, each where it lies inside the track.
 			if (xLeft >= 0) {
 				TriggerCell(xLeft, z, CellType.Chest);
-				return;
 			}
 			var xRight = playerX + 1;
 			if (xRight < 9) {

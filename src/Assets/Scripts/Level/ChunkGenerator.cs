@@ -1199,7 +1199,7 @@ namespace Assets.Scripts.Level
 					}
 					catch(Exception)
 					{
-						Debug.LogFormat("Value: {0}, file: {1}", values[valuesIter].ToString(), templateAsset.name);
+						Debug.LogFormat("Value: {0}, file: {1}", valuesIter < values.Length ? values[valuesIter] : null, templateAsset.name);
 						return null;
 					}
 

@@ -64,16 +64,16 @@ namespace Assets.Scripts.Level
 
             maxDepth = newCellMap.GetLength(1);
 
-            if (newCellMap.GetLength(1) < maxDepth)
+            if (cellMap.GetLength(1) < maxDepth)
             {
-                cellMap = ChunkGenerator.ResizeArray(cellMap, maxDepth, 9);
+                cellMap = ChunkGenerator.ResizeArray(cellMap, ChunkWidth, maxDepth);
             }
 		
             for (int x = 0; x < ChunkWidth; x++)
             {
                 for (int z = 0; z < maxDepth; z++)
                 {
-                    Cell myCell = cellMap[x, z];
+                    Cell myCell = cellMap[x, z] ?? (cellMap[x, z] = new Cell());
                     Cell newCell = newCellMap[x, z];
                     myCell.cellType = newCell.cellType;
                     myCell.groundType = newCell.groundType;	
@@ -95,9 +95,9 @@ namespace Assets.Scripts.Level
             int xIndex = Mathf.RoundToInt(localPosition.x);
             int zIndex = Mathf.RoundToInt(localPosition.z);
 
-            // Neighbour lookups stay inside the grid. The check skips x = 7, whose +x neighbour is
-            // the edge column, and z = 1, which only the bottom-row rule handles.
-            if (xIndex +1  < ChunkWidth-1 && zIndex - 1 > 0)
+            // Neighbour lookups stay inside the grid: the right column and the bottom row have no
+            // +x or -z neighbour.
+            if (xIndex +1  < ChunkWidth && zIndex - 1 >= 0)
             {
                 var cellXPlus = cellMap[xIndex + 1, zIndex];
                 var cellZMinus = cellMap[xIndex, zIndex - 1];

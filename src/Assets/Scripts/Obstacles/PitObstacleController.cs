@@ -263,6 +263,7 @@ namespace Assets.Scripts.Obstacles
 
             startedToFall = false;
             startedShaking = false;
+            particlesWrapper = null;
 
             // The rest position is taken on each spawn; ReturnToPlace lifts back to this height.
             initPosition = transform.localPosition;

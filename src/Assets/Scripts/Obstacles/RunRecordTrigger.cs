@@ -29,12 +29,11 @@ namespace Assets.Scripts.Obstacles
             
             transformCache = transform;
             
-            // Subscribed in Awake but removed in OnDisable, so after the object is disabled and
-            // enabled again it no longer resets on restart.
+            // Kept while the mark is hidden, so it still resets on restart.
             EventsManager.OnRestart += OnRestart;
         }
 
-        private void OnDisable()
+        private void OnDestroy()
         {
             EventsManager.OnRestart -= OnRestart;
         }

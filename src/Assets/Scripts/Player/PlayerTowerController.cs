@@ -412,6 +412,11 @@ namespace Assets.Scripts.Player
       
       public void OnCubeCollected()
       {
+         // The overload below takes no cube into an empty tower, so none is spawned for it.
+         if (cubesCount < 1)
+         {
+            return;
+         }
          GameObject cube = skinsPool.SpawnPlayerCube(null);
          cube.transform.position = baseBody.position + Vector3.forward;
          cube.GetComponentInChildren<CubeObstacle>().SetDetectorActive(false);

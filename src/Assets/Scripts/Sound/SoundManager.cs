@@ -140,24 +140,25 @@ namespace Assets.Scripts.Sound
             var clip = PrepareAudioClip(nameHash, out volume);
             if (clip == null) return null;
 
-            // With no free entry, a link is still issued and stored with a null entry; Stop on
-            // that link would then throw.
+            // With no free entry no link is issued.
             var source = GetSoundEntity();
-            if (source != null) source.Play(clip, volume, pos);
-            // Links only ever count up, and Stop never removes them, so the table grows with every
-            // looped play.
+            if (source == null) return null;
+            source.Play(clip, volume, pos);
+            // Links only ever count up; Stop removes each one, so an old link never reaches an
+            // entry reused by a later loop.
             link++;
             sourceLinks.Add(link, source);
             return link;
         }
 
         /// <summary>
-        /// A null link is ignored; an unknown link throws from the dictionary indexer.
+        /// A null link, or one already stopped, is ignored.
         /// </summary>
         public static void Stop(int? link)
         {
-            if (link.HasValue)
-                sourceLinks[link.Value].Stop();
+            SoundEntity source;
+            if (link.HasValue && sourceLinks.Remove(link.Value, out source))
+                source.Stop();
         }
 
 

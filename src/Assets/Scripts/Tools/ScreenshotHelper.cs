@@ -124,6 +124,7 @@ namespace Assets.Scripts.Tools
 
             CheckShareBonusButtonActivity();
 
+            if (currentScreenshot != null) Destroy(currentScreenshot);
             currentScreenshot = LoadScreenshot(ScreenshotName);
             fullScreenWithGui.texture = currentScreenshot;
         }
@@ -189,12 +190,15 @@ namespace Assets.Scripts.Tools
             yield return CaptureScreenshot(screenshotCamera, screenshotTexture, screenshotWidth, screenshotHeight);
 
             RenderTexture.active = screenshotTexture;
+            if (currentScreenshot != null) Destroy(currentScreenshot);
             currentScreenshot = new Texture2D(screenshotTexture.width, screenshotTexture.height, TextureFormat.RGB24, false);
             currentScreenshot.ReadPixels(new Rect(0, 0, screenshotTexture.width, screenshotTexture.height), 0, 0);
             currentScreenshot.Apply(false, false);
             fullScreenWithGui.texture = currentScreenshot;
             RenderTexture.active = prevRenderTexture;
             screenshotGuiCanvas.SetActive(false);
+            // The game frame is only needed for the render above.
+            Destroy(screenshotOfGame);
 
             // The returned path is known at once, but the file is written on a background thread,
             // so it may not exist yet.

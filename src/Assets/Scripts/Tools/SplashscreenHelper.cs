@@ -17,7 +17,7 @@ namespace Assets.Scripts.Tools
             // Low performance device.
             if (SystemInfo.systemMemorySize < 512 ||
                 (Application.platform == RuntimePlatform.Android &&
-                (SystemInfo.operatingSystem.Contains("4") || SystemInfo.operatingSystem.Contains("5"))))
+                (SystemInfo.operatingSystem.Contains("OS 4") || SystemInfo.operatingSystem.Contains("OS 5"))))
             {
                 QualitySettings.SetQualityLevel(1);
             }

@@ -85,6 +85,7 @@ namespace Assets.Scripts.Tutorial
             EventsManager.OnChunkRecycled -= OnChunkRecycled;
             EventsManager.OnTutorialStepCompleted -= OnTutorialStepCompleted;
             EventsManager.OnStartGame -= StartTutorial;
+            EventsManager.OnPlayerMovedForward -= OnPlayerMovedForward;
         }
 
         private void OnPlayerMovedForward(int playerZ)
@@ -213,6 +214,8 @@ namespace Assets.Scripts.Tutorial
 
         private void StartTutorial()
         {
+            // A step left by an earlier tutorial run drops its handlers and counts.
+            currentTutorial.ResetValues();
             ResetTutorial();
             chunkGenerator.OnRestart();
             StartCoroutine(GenerateStartChunks());

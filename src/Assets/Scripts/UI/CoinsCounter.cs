@@ -42,7 +42,7 @@ namespace Assets.Scripts.UI
             EventsManager.OnRestart += OnRestart;
         }
 
-        private void OnDisable()
+        private void OnDestroy()
         {
             EventsManager.OnAllDataLoaded -= OnAllDataLoaded;
             EventsManager.OnCoinCollected -= OnCoinCollected;

@@ -128,8 +128,8 @@ namespace Assets.Scripts.UI
 
             // The first payout uses its own amount; later ones use the regular amount.
             prizeCoinsAmount = firstPrizeReceived ? gameSettingsData.prizeCoinsAmount : gameSettingsData.firstPrizeCoinsAmount;
-            // Integer division drops the remainder, so the sum credited by coins can be lower than
-            // the shown total, e.g. 100 over 8 coins pays 12 each, 96 in all.
+            // Integer division leaves a remainder, e.g. 100 over 8 coins pays 12 each, and the last
+            // coin also pays the 4 left over.
             prizePerCoin = prizeCoinsAmount / coinsCount;
 
             var lastPrizeDate = DateTime.MinValue;
@@ -227,7 +227,7 @@ namespace Assets.Scripts.UI
         {
             // Coins are credited one share per arriving coin, so the balance rises gradually
             // during the effect.
-            playerData.coinsCollected += prizePerCoin;
+            playerData.coinsCollected += prizePerCoin + (coinsPassedToTarget == coinsCount ? prizeCoinsAmount % coinsCount : 0);
             EventsManager.RefreshCoinsCounter();
         }
 

@@ -107,6 +107,7 @@ namespace Assets.Scripts.UI
 
         private void OnDestroy()
         {
+            PsdkSingleton<PsdkEventSystem>.Instance.onRewardedAdDidClosedWithResultEvent -= OnRewardVideoClosed;
             EventsManager.OnRestart -= OnRestart;
         }
 

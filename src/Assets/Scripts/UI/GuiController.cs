@@ -263,14 +263,15 @@ namespace Assets.Scripts.UI
 			}
 			else
 			{
-				// A background stay over 300 seconds shows a session start ad.
-				if (Time.realtimeSinceStartup - appPausedAt > 300f)
-				{
-					psdkWrapper.ShowSessionStart(false);
-				}
-				else if ((Time.realtimeSinceStartup - appPausedAt) / 60 > 60f)
+				// A background stay over an hour restarts the scene; one over 300 seconds shows a
+				// session start ad.
+				if ((Time.realtimeSinceStartup - appPausedAt) / 60 > 60f)
 				{
 					SceneManager.LoadScene(1); //restart
+				}
+				else if (Time.realtimeSinceStartup - appPausedAt > 300f)
+				{
+					psdkWrapper.ShowSessionStart(false);
 				}
 			}
 		}

@@ -17,7 +17,10 @@ namespace Assets.Scripts.UI
 		void Awake()
 		{
 			particlesCount = particles.Length;
+		}
 
+		void OnEnable()
+		{
 			EventsManager.OnButtonClicked += OnButtonClicked;
 		}
 

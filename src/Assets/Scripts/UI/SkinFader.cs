@@ -35,7 +35,7 @@ namespace Assets.Scripts.UI
             EventsManager.OnBackgrounColorChange += ChangeBackground;
         }
         
-        void OnDisable ()
+        void OnDestroy ()
         {
             EventsManager.OnBackgrounColorChange -= ChangeBackground;
         }
