@@ -161,8 +161,12 @@ namespace Assets.Scripts.Tests
             Assert.All(taken, t => Assert.EndsWith(" 1", t));
         }
 
-        [Fact]
-        public void CoinsAndAChestRaiseTheCoinCount()
+        /// <summary>
+        /// Plays seed 1 with the hidden test menu's handlers on (a chest every chunk, and walls that
+        /// take no cube, so the tower reaches the 10 cubes a chest needs) while play runs; returns
+        /// the coins collected.
+        /// </summary>
+        private static List<CoinType> CollectInTestMode(Action<List<CoinType>> play)
         {
             Play(1);
             var collected = new List<CoinType>();
@@ -170,17 +174,22 @@ namespace Assets.Scripts.Tests
             EventsManager.OnCoinCollected += onCoin;
             try
             {
-                // The hidden test menu's handlers: a chest every chunk, and walls that take no cube, so
-                // the tower reaches the 10 cubes a chest needs.
                 Singleton<GameController>.Instance.OnEnableTestAchievementsModeClick();
                 Singleton<PlayerTowerController>.Instance.OnEnableInvincibility(true);
-                Steer(60, () => collected.Contains(CoinType.Chest));
+                play(collected);
             }
             finally
             {
                 EventsManager.OnCoinCollected -= onCoin;
                 GameController.testAchievementsMode = false;
             }
+            return collected;
+        }
+
+        [Fact]
+        public void CoinsAndAChestRaiseTheCoinCount()
+        {
+            var collected = CollectInTestMode(c => Steer(60, () => c.Contains(CoinType.Chest)));
 
             Assert.Contains(CoinType.Coin, collected);
             Assert.Contains(CoinType.Chest, collected);
@@ -192,33 +201,21 @@ namespace Assets.Scripts.Tests
         [Fact]
         public void AChestInTheNextLaneOnTheRightOpensAsThePlayerPassesIt()
         {
-            Play(1);
-            var collected = new List<CoinType>();
-            Action<CoinType> onCoin = c => collected.Add(c);
-            EventsManager.OnCoinCollected += onCoin;
-            try
+            var collected = CollectInTestMode(c =>
             {
-                // A chest every chunk, walls that take no cube, and the cubes a chest needs.
-                Singleton<GameController>.Instance.OnEnableTestAchievementsModeClick();
-                Singleton<PlayerTowerController>.Instance.OnEnableInvincibility(true);
                 for (int i = 0; i < 15; i++)
                 {
                     Singleton<PlayerTowerController>.Instance.OnCubeCollected();
                 }
                 CoinTrigger chest = null;
-                Steer(30, () => (chest = UnityEngine.Object.FindObjectsOfType<CoinTrigger>().FirstOrDefault(c =>
-                    c.coinType == CoinType.Chest && c.transform.position.z > 4f && Mathf.RoundToInt(c.transform.position.x) >= 2)) != null);
+                Steer(30, () => (chest = UnityEngine.Object.FindObjectsOfType<CoinTrigger>().FirstOrDefault(t =>
+                    t.coinType == CoinType.Chest && t.transform.position.z > 4f && Mathf.RoundToInt(t.transform.position.x) >= 2)) != null);
                 Game.Run("drag GameplayInput " + 120 * (Mathf.RoundToInt(chest.transform.position.x) - 1 - Lane));
-                for (int f = 0; f < 900 && chest.transform.position.z > -1f && !collected.Contains(CoinType.Chest); f++)
+                for (int f = 0; f < 900 && chest.transform.position.z > -1f && !c.Contains(CoinType.Chest); f++)
                 {
                     Commands.Frames(1);
                 }
-            }
-            finally
-            {
-                EventsManager.OnCoinCollected -= onCoin;
-                GameController.testAchievementsMode = false;
-            }
+            });
 
             Assert.Contains(CoinType.Chest, collected);
         }
