@@ -109,7 +109,7 @@ namespace Assets.Scripts.Core
 
 			for (var z = distanceInCurrentChunk; z < maxDistance; z++) {
 				// The track grid is 9 cells wide, x from 0 to 8.
-				for (var x = 0; x < 9; x++) {
+				for (var x = 0; x < ChunkGenerator.ChunkWidth; x++) {
 					if (currentChunkMap.cellMap[x, z].gameObject == null) return false;
 
 					visibleTest.Add(currentChunkMap.cellMap[x, z].gameObject.transform);
@@ -126,7 +126,7 @@ namespace Assets.Scripts.Core
 				maxDistance = Mathf.Min(5, nextChunkMap.chunkDepth - 1);
 
 				for (var z = 0; z < maxDistance; z++) {
-					for (var x = 0; x < 9; x++) {
+					for (var x = 0; x < ChunkGenerator.ChunkWidth; x++) {
 						if (nextChunkMap.cellMap[x, z].gameObject == null) return false;
 
 						visibleTest.Add(nextChunkMap.cellMap[x, z].gameObject.transform);
@@ -217,7 +217,7 @@ namespace Assets.Scripts.Core
 				TriggerCell(xLeft, z, CellType.Chest);
 			}
 			var xRight = playerX + 1;
-			if (xRight < 9) {
+			if (xRight < ChunkGenerator.ChunkWidth) {
 				TriggerCell(xRight, z, CellType.Chest);
 			}
 		}
@@ -240,11 +240,11 @@ namespace Assets.Scripts.Core
 
 			for (int i = 0; i < chunkMaps.Length; i++) {
 				var chunk = chunkMaps[i];
-				var k = chunk.transform.localPosition.z;
+				var chunkZ = chunk.transform.localPosition.z;
 
-				if (k < currentChunkMapZ) continue;
+				if (chunkZ < currentChunkMapZ) continue;
 
-				var distance = k - currentChunkMapZ;
+				var distance = chunkZ - currentChunkMapZ;
 
 				if (distance >= minDistance) continue;
 
@@ -337,10 +337,10 @@ namespace Assets.Scripts.Core
 				var restCurrentChunk = currentChunkMap.chunkDepth - distanceInCurrentChunk;
 				var pits = GetNearToPlayerPits(nearCellX, distanceInCurrentChunk, currentChunkMap.chunkDepth, currentChunkMap);
 				var restDepth = depth - restCurrentChunk;
-				var pits2 = GetNearToPlayerPits(nearCellX, 0, restDepth, nextChunkMap);
-				if (pits2  != null)
+				var nextChunkPits = GetNearToPlayerPits(nearCellX, 0, restDepth, nextChunkMap);
+				if (nextChunkPits  != null)
 				{
-					pits.AddRange(pits2);
+					pits.AddRange(nextChunkPits);
 				}
 				return pits;
 			}
@@ -351,7 +351,7 @@ namespace Assets.Scripts.Core
 			int x = playerX + nearCellX;
 
 			// A lane outside the 0 to 8 grid gives null rather than an empty list.
-			if (x < 0 || x >= 9) return null;
+			if (x < 0 || x >= ChunkGenerator.ChunkWidth) return null;
 
 			List<PitObstacleController> pits = new List<PitObstacleController>();
 

@@ -15,7 +15,7 @@ namespace Assets.Scripts.Level
         /// <summary>
         /// Preallocated at 9 by 100 cells so most chunks can copy into it without reallocating.
         /// </summary>
-        [HideInInspector] public Cell[,] cellMap = new Cell[9, 100];
+        [HideInInspector] public Cell[,] cellMap = new Cell[ChunkWidth, ChunkGenerator.ChunkDepth];
 
         [HideInInspector] public BoxCollider recyclerCollider;
         [HideInInspector] public int chunkDepth;
@@ -29,7 +29,7 @@ namespace Assets.Scripts.Level
             recyclerCollider = GetComponent<BoxCollider>();
             for (int x = 0; x < ChunkWidth; x++)
             {
-                for (int z = 0; z < 100; z++)
+                for (int z = 0; z < ChunkGenerator.ChunkDepth; z++)
                 {
                     cellMap[x, z] = new Cell();
                 }
@@ -42,10 +42,10 @@ namespace Assets.Scripts.Level
         /// </summary>
         public void ClearIfAny()
         {
-            int lastChildIndex = transform.childCount;
-            if (lastChildIndex == 0) return;
+            int childCount = transform.childCount;
+            if (childCount == 0) return;
 
-            for (int i = lastChildIndex-1; i >= 0; i--)
+            for (int i = childCount-1; i >= 0; i--)
             {
                 transform.GetChild(i).gameObject.Recycle();
             }
