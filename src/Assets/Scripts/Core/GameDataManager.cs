@@ -55,8 +55,6 @@ namespace Assets.Scripts.Core
 
 		private IEnumerator LoadSettings()
 		{
-			var loadedFromExternalSource = false;
-
 			// Waits one frame so other listeners have subscribed before the settings events fire.
 			yield return null;
 

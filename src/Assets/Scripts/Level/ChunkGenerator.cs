@@ -876,14 +876,14 @@ namespace Assets.Scripts.Level
 
 					if(groundMap[widthIter, depthIter] == GroundType.Cube6)
 					{
-						int x = depthIter - 1;
-						if(x < 0)
+						int previousDepth = depthIter - 1;
+						if(previousDepth < 0)
 						{
 							groundMap[widthIter, depthIter] = GroundType.Cube3;
 							continue;
 						}
 						
-						if(cellMap[widthIter, x] == CellType.Pit)
+						if(cellMap[widthIter, previousDepth] == CellType.Pit)
 						{
 							groundMap[widthIter, depthIter] = GroundType.Cube3;
 							continue;
@@ -949,8 +949,7 @@ namespace Assets.Scripts.Level
 				return map[x, y].groundType;
 			}
 
-			GroundType groundType = GroundType.Cube5;
-			return groundType;
+			return GroundType.Cube5;
 		}
 		
 		/// <summary>
@@ -982,15 +981,15 @@ namespace Assets.Scripts.Level
 			
 			for(int j = 1; j < currentChunkDepth; j++)
 			{
-				int edgeY = ChunkWidth - 1;
-				if(groundMap[edgeY, j] != GroundType.Clear)
+				int edgeX = ChunkWidth - 1;
+				if(groundMap[edgeX, j] != GroundType.Clear)
 				{
 					continue;
 				}
 				
-				if(cellMap[edgeY, j] != CellType.Pit)
+				if(cellMap[edgeX, j] != CellType.Pit)
 				{
-					groundMap[edgeY, j] = GroundType.Cube6;
+					groundMap[edgeX, j] = GroundType.Cube6;
 				}
 			}
 		}
@@ -1008,7 +1007,7 @@ namespace Assets.Scripts.Level
 			
 			// The corner tile is Cube2 when the last cell's ground is still clear, otherwise
 			// Cube3.
-			GroundType groundType = groundType = (cellMap[ChunkWidth-1, currentChunkDepth - 1].groundType == GroundType.Clear) ? GroundType.Cube2 : GroundType.Cube3;
+			GroundType groundType = (cellMap[ChunkWidth-1, currentChunkDepth - 1].groundType == GroundType.Clear) ? GroundType.Cube2 : GroundType.Cube3;
 			LocateGroundAtScene(groundType, position, parent, stageData);
 			
 			GroundType groundBorder = (groundType == GroundType.Cube3) ? GroundType.Cube1 : GroundType.Clear;

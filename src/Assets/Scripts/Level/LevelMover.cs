@@ -274,8 +274,7 @@ namespace Assets.Scripts.Level
             }
 
             lastRunScore.text = distanceRunned.ToString("#");
-            string bestScoreString = string.Format("Best {0}", playerData.distanceRecord.ToString("#"));
-            bestScoreMainMenu.text = bestScoreString;
+            bestScoreMainMenu.text = string.Format("Best {0}", playerData.distanceRecord.ToString("#"));
             foreach (var scoreLabel in bestDistanceScoreScreenshot)
             {
                 scoreLabel.text = playerData.distanceRecord.ToString("#");
@@ -286,9 +285,8 @@ namespace Assets.Scripts.Level
 	
         public float GetPassedDistance()
         {
-            // Uses the same 0.2 as DistanceModifier. Tutorial distance is subtracted, so score
-            // counts only from tutorial completion.
-            return position.z * -1 * 0.2f - tutorialDistancePassed;
+            // Tutorial distance is subtracted, so score counts only from tutorial completion.
+            return position.z * -1 * DistanceModifier - tutorialDistancePassed;
         }
 
         /// <summary>
