@@ -24,7 +24,7 @@ namespace Assets.Scripts.UI
 		private Color effectColor;
 		private bool visualTimeEffectActive;
 		private float slowMotionDuration;
-		private float slowMotionDurationElapsed;
+		private float slowMotionTimeLeft;
 		private float slowMotionInProgressValue;
 		private int clockSound;
 		private bool gameover;
@@ -60,13 +60,13 @@ namespace Assets.Scripts.UI
 			// Forces normal speed right away on game over; while gameover stays set, no new bonus
 			// can slow time until OnEnable clears it.
 			gameover = true;
-			slowMotionDurationElapsed = 0;
+			slowMotionTimeLeft = 0;
 			Time.timeScale = 1;
 		}
 
 		private void OnRestart()
 		{
-			slowMotionDurationElapsed = 0;
+			slowMotionTimeLeft = 0;
 		}
 
 		public void OnGameSettingsLoaded(GameSettingsData gameSettingsData)
@@ -98,7 +98,7 @@ namespace Assets.Scripts.UI
 			SetVisualTimeEffectActive(true);
 
 			// A second pickup restarts the full duration rather than adding to what is left.
-			slowMotionDurationElapsed = slowMotionDuration;
+			slowMotionTimeLeft = slowMotionDuration;
 		}
 
 		private void Update()
@@ -118,12 +118,12 @@ namespace Assets.Scripts.UI
 			{
 				bulletTimeEffect.color = Color.Lerp(effectColor, normalColor, timeScaleToColor.Evaluate(Time.timeScale));
 			}
-			if (slowMotionDurationElapsed > 0)
+			if (slowMotionTimeLeft > 0)
 			{
 				// Eases toward the slow value at rate 6 per second, e.g. from 1 to 0.3 about 10%
 				// of the gap closes per frame at 60 fps.
 				Time.timeScale = Mathf.Lerp(Time.timeScale, slowMotionInProgressValue, deltaTime * 6);
-				slowMotionDurationElapsed -= deltaTime;
+				slowMotionTimeLeft -= deltaTime;
 			}
 			else
 			{

@@ -71,7 +71,7 @@ namespace Assets.Scripts.UI
             RefreshCounter();
         }
 
-        private void OnCoinCollected(Core.CoinType coinType)
+        private void OnCoinCollected(CoinType coinType)
         {
             // A chest adds the configured chest value and any other coin adds 1; before settings
             // load coinsPerChest is 0, so chests add nothing.

@@ -271,7 +271,7 @@ namespace Assets.Scripts.UI
             }
         }
 
-        private IEnumerator FadeOutCoins()
+        private IEnumerator FadeInCoins()
         {
             var color = Color.white;
             float t = 0f;

@@ -279,13 +279,13 @@ namespace Assets.Scripts.UI
         {
             SoundManager.Play(gameEnded);
 
-            float timeElapsed = gameOverCountdown;
+            float timeLeft = gameOverCountdown;
             float t = 0;
             while (t < 1)
             {
                 // Shows the remaining seconds rounded, counting down from the inspector value.
-                reviveStartCountdown.text = timeElapsed.ToString("#0");
-                timeElapsed -= Time.deltaTime;
+                reviveStartCountdown.text = timeLeft.ToString("#0");
+                timeLeft -= Time.deltaTime;
                 yield return null;
                 // t reaches 1 after gameOverCountdown seconds, ending the run unless a revive
                 // stops this coroutine.

@@ -17,9 +17,9 @@ namespace Assets.Scripts.UI
 
         private float timeElapsed;
 
-        public void SetTimer(DateTime timeLeft)
+        public void SetTimer(DateTime nextPrizeTime)
         {
-            dontOpenUntil = timeLeft;
+            dontOpenUntil = nextPrizeTime;
         }
 
         private void Update()
@@ -34,18 +34,18 @@ namespace Assets.Scripts.UI
 
             timeElapsed = 0f;
             // DateTime.Now is local time, so the target set by SetTimer must be local too.
-            TimeSpan t = dontOpenUntil - DateTime.Now;
-            if (t.Ticks < 0)
+            TimeSpan timeLeft = dontOpenUntil - DateTime.Now;
+            if (timeLeft.Ticks < 0)
             {
                 timeToPrizeLeft.text = "00:00:00";
             }
             else
             {
                 // Hours leaves out whole days, so 1 day 2 hours shows as "02:00:00".
-                timeToPrizeLeft.text = string.Format("{0:00}:{1:00}:{2:00}", t.Hours, t.Minutes, t.Seconds);
+                timeToPrizeLeft.text = string.Format("{0:00}:{1:00}:{2:00}", timeLeft.Hours, timeLeft.Minutes, timeLeft.Seconds);
             }
 
-            if (t < TimeSpan.Zero)
+            if (timeLeft < TimeSpan.Zero)
             {
                 Singleton<GuiController>.Instance.ChangeState(GuiState.DailyPrize);
             }
