@@ -208,18 +208,18 @@ namespace Assets.Scripts.Obstacles
 
         private IEnumerator Fall()
         {
-            var offset = transform.localPosition;
-            var startPos = offset.y;
+            var position = transform.localPosition;
+            var startPos = position.y;
             // Sinks 5 units while fading out over about 1/fallSpeed seconds.
-            var targetPos = offset.y - 5f;
+            var targetPos = position.y - 5f;
             var currentColor = currentMeshMaterial.GetColor(colorProperty);
             
             for (var t = 0f; t < 1f; t += Time.deltaTime * fallSpeed)
             {
                 currentMeshMaterial.SetColor(colorProperty,
                     Color.Lerp(currentColor, invisibleColor, fadeCurve.Evaluate(t)));
-                offset.y = Mathf.Lerp(startPos, targetPos, fallCurve.Evaluate(t));
-                transform.localPosition = offset;
+                position.y = Mathf.Lerp(startPos, targetPos, fallCurve.Evaluate(t));
+                transform.localPosition = position;
                 yield return null;
             }
 
@@ -231,15 +231,15 @@ namespace Assets.Scripts.Obstacles
 
         private IEnumerator ReturnToPlace(bool wasActive)
         {
-            var offset = transform.localPosition;
-            var startPos = wasActive ? offset.y : offset.y - 2;
+            var position = transform.localPosition;
+            var startPos = wasActive ? position.y : position.y - 2;
             var targetPos = initPosition.y;
             
             // Four times quicker than the fall.
             for (var t = 0f; t < 1f; t += Time.deltaTime * fallSpeed * 4)
             {
-                offset.y = Mathf.Lerp(startPos, targetPos, fallCurve.Evaluate(t));
-                transform.localPosition = offset;
+                position.y = Mathf.Lerp(startPos, targetPos, fallCurve.Evaluate(t));
+                transform.localPosition = position;
                 yield return null;
             }
             
@@ -251,8 +251,8 @@ namespace Assets.Scripts.Obstacles
                 pitGroundMeshFilter.mesh = themeStageData.mesh.GetGroundMesh(GroundType.Cube6);
             }
             
-            offset.y = targetPos;
-            transform.localPosition = offset;
+            position.y = targetPos;
+            transform.localPosition = position;
         }
 
         private void OnEnable()

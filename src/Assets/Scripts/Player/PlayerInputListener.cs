@@ -7,18 +7,18 @@ namespace Assets.Scripts.Player
    public class PlayerInputListener : MonoBehaviour, IDragHandler, IPointerDownHandler, IPointerUpHandler
    {
       private PlayerController   playerController;
-      private float              screenWidth;
+      private float              inverseScreenWidth;
 
       private void Start()
       {
          // Stores the reciprocal of the width, so a drag of width/4 pixels becomes 0.25.
-         screenWidth = 1f / Screen.width;
+         inverseScreenWidth = 1f / Screen.width;
          playerController = PlayerController.Instance;
       }
 
       public void OnDrag(PointerEventData eventData)
       {
-         playerController.MoveHorizontal(eventData.delta.x * screenWidth);
+         playerController.MoveHorizontal(eventData.delta.x * inverseScreenWidth);
       }
 
       public void OnPointerUp(PointerEventData eventData)

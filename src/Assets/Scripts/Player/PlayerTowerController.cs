@@ -325,21 +325,21 @@ namespace Assets.Scripts.Player
          if (!CheckCubes())
          {
             reviveSlot = bottomSlot;
-            var lostCubeTransform = bottomSlot.GetMesh();
-            revivemeshHelper = lostCubeTransform;
-            lostCubeTransform.SetAnimation(CubeMeshHelper.AnimatorState.Stop);
+            var lostCubeMesh = bottomSlot.GetMesh();
+            revivemeshHelper = lostCubeMesh;
+            lostCubeMesh.SetAnimation(CubeMeshHelper.AnimatorState.Stop);
             if (fallLostCube)
             {
                targetPosition.y = baseBody.position.y;
-               skinsPool.FallLostCube(lostCubeTransform.transform, targetPosition, false);
+               skinsPool.FallLostCube(lostCubeMesh.transform, targetPosition, false);
             }
             else if (fallAndRotate)
             {
-               skinsPool.FallAndRotateCube(lostCubeTransform.transform, false);
+               skinsPool.FallAndRotateCube(lostCubeMesh.transform, false);
             }
             else
             {
-               skinsPool.LeaveLostCube(lostCubeTransform.transform, false);
+               skinsPool.LeaveLostCube(lostCubeMesh.transform, false);
             }
             // Loss by obstacle without moveDown means revive raises the level again.
             moveUpOnRevive = !moveDown;
@@ -371,8 +371,8 @@ namespace Assets.Scripts.Player
 
          // After removal the previous second-from-top slot is now the top, so its hinge has
          // nothing to connect to.
-         var bottomSlotJoint = GetTopSlot();
-         Destroy(bottomSlotJoint.hingeJoint);
+         var newTopSlot = GetTopSlot();
+         Destroy(newTopSlot.hingeJoint);
          bottomMesh.SetAnimation(CubeMeshHelper.AnimatorState.Stop);
          if (fallLostCube)
          {

@@ -36,14 +36,14 @@ namespace Assets.Scripts.Sound
         /// </summary>
         public Clip GetClip(int hash)
         {
-            Clip r = null;
+            Clip found = null;
             foreach (var clip in clips)
                 if (clip.hash == hash)
                 {
-                    r = clip;
+                    found = clip;
                     break;
                 }
-            return r;
+            return found;
         }
 
         public void Save()

@@ -71,17 +71,17 @@ namespace Assets.Scripts.Sound
         /// </summary>
         private static SoundEntity GetSoundEntity()
         {
-            SoundEntity r = null;
+            SoundEntity free = null;
             var length = sourceList.Length;
             for (var i = 0; i < length; i++)
                 if (sourceList[i].IsReady())
                 {
-                    r = sourceList[i];
+                    free = sourceList[i];
                     break;
                 }
-            if (r == null)
+            if (free == null)
                 Debug.LogWarning("No free AudioSource!");
-            return r;
+            return free;
         }
 
         public static int ClipNameToId(string clipName)
