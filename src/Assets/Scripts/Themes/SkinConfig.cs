@@ -43,17 +43,17 @@ namespace Assets.Scripts.Themes
         /// <summary>
         /// First group with a matching type wins when types repeat.
         /// </summary>
-        public SkinGroup FindByType(SkinType skinGroup)
+        public SkinGroup FindByType(SkinType skinType)
         {
             for (var i = 0; i < skinsData.Count; ++i)
             {
-                if (skinsData[i].skinType == skinGroup)
+                if (skinsData[i].skinType == skinType)
                 {
                     return skinsData[i];
                 }
             }
 
-            Debug.LogErrorFormat("Failed to find skin group of type {0}", skinGroup);
+            Debug.LogErrorFormat("Failed to find skin group of type {0}", skinType);
             return null;
         }
     }

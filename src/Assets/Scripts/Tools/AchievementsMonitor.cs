@@ -96,7 +96,7 @@ namespace Assets.Scripts.Tools
             }
         }
 
-        private void OnGhostCollected(Transform transform)
+        private void OnGhostCollected(Transform ghost)
         {
             ghostCollected++;
 

@@ -18,7 +18,7 @@ namespace Assets.Scripts.Tools
         /// </summary>
         public void OnSliderChanged(float value)
         {
-            this.label.text = value.ToString(CultureInfo.InvariantCulture);
+            label.text = value.ToString(CultureInfo.InvariantCulture);
         }
     }
 }
